@@ -644,8 +644,8 @@ namespace FortifyNightlife
         /// <summary>
         /// Each entry is a root-local position with a root-local heading, for use with W and Yaw.
         /// </summary>
-        public static readonly List<(Vector3, float)> DanceSpots = new List<(Vector3, float)>();
-        public static readonly List<(Vector3, float)> BouncerSpots = new List<(Vector3, float)>();
+        public static readonly List<(Vector3 local, float yaw)> DanceSpots = new List<(Vector3 local, float yaw)>();
+        public static readonly List<(Vector3 local, float yaw)> BouncerSpots = new List<(Vector3 local, float yaw)>();
 
         /// <summary>
         /// Six beat colours; every index into it is taken modulo its length.

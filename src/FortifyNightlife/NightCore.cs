@@ -16,6 +16,9 @@ using S1API.GameTime;
 
 using UnityEngine;
 
+[assembly: MelonInfo(typeof(FortifyNightlife.NightCore), "Nightlife", "1.3.0", "FortifyNightlife")]
+[assembly: MelonGame("TVGS", "Schedule I")]
+
 namespace FortifyNightlife;
 
 public sealed class NightCore : MelonMod
