@@ -11,12 +11,15 @@ namespace UnityEngine
     {
         public static float time, deltaTime = 1f / 30f, unscaledTime, unscaledDeltaTime = 1f / 30f, realtimeSinceStartup, timeScale = 1f;
         public static int frameCount;
+        /// <summary>Objects given to Destroy(o, t), gone once their time comes.</summary>
+        internal static readonly List<(Object o, float at)> Doomed = new List<(Object, float)>();
         /// <summary>For the host runner: one frame of dt seconds, playing audio included.</summary>
         public static void Step(float dt)
         {
             deltaTime = unscaledDeltaTime = dt;
             time += dt; unscaledTime += dt; realtimeSinceStartup += dt; frameCount++;
             AudioSource.Advance(dt);
+            foreach (var d in Doomed.ToArray()) if (time >= d.at) { Doomed.Remove(d); Object.Destroy(d.o); }
         }
     }
 
@@ -56,17 +59,6 @@ namespace UnityEngine
     public static class Debug { public static void Log(object o) => Console.WriteLine(o); }
     public static class Resources { public static void UnloadUnusedAssets() { } }
 
-    public class Camera : Behaviour
-    {
-        static Camera _main;
-        public static Camera main
-        {
-            get => _main ? _main : Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera");
-            set => _main = value;
-        }
-        public float fieldOfView = 60f;
-    }
-
     // === IMGUI: every draw is recorded for the host runner's "gui" command and the tests ===
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -89,97 +81,8 @@ namespace UnityEngine
         public static GUISkin skin = new GUISkin();
         public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
         public static int depth;
-        public static void Label(Rect r, string text, GUIStyle s = null) => Drawn.Add(new Drawing { Kind = "Label", Rect = r, Text = text, Color = s?.normal.background != null ? (Color)s.normal.background.Pixel : s?.normal.textColor ?? color });
+        public static void Label(Rect r, string text, GUIStyle s = null) => Drawn.Add(new Drawing { Kind = "Label", Rect = r, Text = text, Color = s?.normal.background != null ? s.normal.background.GetPixels()[0] : s?.normal.textColor ?? color });
         public static void Box(Rect r, string text) => Drawn.Add(new Drawing { Kind = "Box", Rect = r, Text = text, Color = color });
-    }
-
-    // === Rendering: stores what it is given ===
-    public class Shader : Object { public static Shader Find(string n) => new Shader { name = n }; }
-    public class Material : Object
-    {
-        public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
-        public readonly HashSet<string> Keywords = new HashSet<string>();
-        public Shader shader; public int renderQueue; public Texture mainTexture;
-        public Material(Shader s) { shader = s; name = s?.name ?? ""; }
-        public Material(Material m) { shader = m.shader; name = m.name; foreach (var kv in m.Values) Values[kv.Key] = kv.Value; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public void SetColor(string n, Color c) => Values[n] = c;
-        public Color GetColor(string n) => Values.TryGetValue(n, out var v) ? (Color)v : Color.white;
-        public void SetFloat(string n, float f) => Values[n] = f;
-        public float GetFloat(string n) => Values.TryGetValue(n, out var v) ? (float)v : 0f;
-        public void SetInt(string n, int i) => Values[n] = (float)i;
-        public bool HasProperty(string n) => true;
-        public void EnableKeyword(string k) => Keywords.Add(k);
-        public void DisableKeyword(string k) => Keywords.Remove(k);
-    }
-    public class MaterialPropertyBlock
-    {
-        public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
-        public void SetColor(string n, Color c) => Values[n] = c;
-        public void SetFloat(string n, float f) => Values[n] = f;
-        public void Clear() => Values.Clear();
-    }
-    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, RGB24 = 3, RGBAFloat = 20 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public class Texture : Object { public int width, height; public FilterMode filterMode; public TextureWrapMode wrapMode; }
-    public class Texture2D : Texture
-    {
-        Color[] _px;
-        public Texture2D(int w, int h) : this(w, h, TextureFormat.RGBA32, false) { }
-        public Texture2D(int w, int h, TextureFormat f, bool mips, bool linear = false) { width = w; height = h; _px = new Color[w * h]; }
-        internal Color Pixel => _px.Length > 0 ? _px[0] : Color.clear;
-        public void SetPixels32(Color32[] p) { for (int i = 0; i < p.Length && i < _px.Length; i++) _px[i] = p[i]; }
-        public void SetPixel(int x, int y, Color c) => _px[y * width + x] = c;
-        public Color GetPixel(int x, int y) => _px[y * width + x];
-        public void SetPixels(Color[] p) => Array.Copy(p, _px, Math.Min(p.Length, _px.Length));
-        public Color[] GetPixels() => (Color[])_px.Clone();
-        public void Apply(bool mips = true, bool noLonger = false) { }
-        public void ReadPixels(Rect r, int x, int y) { if (RenderTexture.active?.Source is Texture2D t) SetPixels(t._px); }
-    }
-    public enum RenderTextureFormat { ARGB32, ARGBFloat = 11 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
-    public class RenderTexture : Texture
-    {
-        internal Texture Source;
-        public static RenderTexture active;
-        public static RenderTexture GetTemporary(int w, int h, int d, RenderTextureFormat f, RenderTextureReadWrite rw) => new RenderTexture { width = w, height = h };
-        public static void ReleaseTemporary(RenderTexture rt) { }
-    }
-    public static class Graphics { public static void Blit(Texture src, RenderTexture dst) => dst.Source = src; }
-    public class Sprite : Object
-    {
-        public Texture2D texture; public Rect rect;
-        public static Sprite Create(Texture2D t, Rect r, Vector2 pivot, float ppu = 100f) => new Sprite { texture = t, rect = r };
-    }
-    public class Mesh : Object
-    {
-        public Vector3[] vertices = new Vector3[0], normals; public int[] triangles = new int[0]; public Vector2[] uv; public Color[] colors;
-        public Rendering.IndexFormat indexFormat;
-        public void SetVertices(List<Vector3> v) => vertices = v.ToArray();
-        public void SetTriangles(List<int> t, int sub) => triangles = t.ToArray();
-        public void RecalculateNormals() { } public void RecalculateBounds() { }
-    }
-    public class MeshFilter : Component { public Mesh sharedMesh; public Mesh mesh { get => sharedMesh; set => sharedMesh = value; } }
-    public class Renderer : Component
-    {
-        public bool enabled = true; public Material sharedMaterial; public MaterialPropertyBlock Block;
-        public Rendering.ShadowCastingMode shadowCastingMode; public bool receiveShadows = true;
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
-        public Material[] materials { get => new[] { sharedMaterial }; set => sharedMaterial = value.FirstOrDefault(); }
-        public Material[] sharedMaterials { get => materials; set => materials = value; }
-        public void SetPropertyBlock(MaterialPropertyBlock b) { Block = new MaterialPropertyBlock(); foreach (var kv in b.Values) Block.Values[kv.Key] = kv.Value; }
-        public void GetPropertyBlock(MaterialPropertyBlock b) { b.Clear(); if (Block != null) foreach (var kv in Block.Values) b.Values[kv.Key] = kv.Value; }
-    }
-    public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
-    public enum LightType { Spot, Directional, Point, Area }
-    public enum LightShadows { None, Hard, Soft }
-    public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
-    public class Light : Behaviour
-    {
-        public LightType type = LightType.Point; public Color color = Color.white; public float intensity = 1f, range = 10f, spotAngle = 30f, innerSpotAngle, bounceIntensity = 1f;
-        public LightShadows shadows; public LightRenderMode renderMode; public int cullingMask = -1;
     }
 
     // === Audio: clips hold their samples; a playing source's time advances with Time.Step ===
@@ -203,7 +106,6 @@ namespace UnityEngine
         public void Play() { time = 0f; if (!isPlaying) Playing.Add(this); }
         public void Stop() { Playing.Remove(this); time = 0f; }
         public void Pause() => Playing.Remove(this);
-        protected override void OnDestroyed() => Playing.Remove(this);
         internal static void Advance(float dt)
         {
             foreach (var s in Playing.ToArray())
@@ -215,33 +117,6 @@ namespace UnityEngine
         }
     }
 
-    // === Physics and terrain: nothing is solid here, colliders are stored ===
-    public class Collider : Component { public bool enabled = true, isTrigger; public Rigidbody attachedRigidbody => GetComponent<Rigidbody>(); }
-    public class BoxCollider : Collider { public Vector3 center, size = Vector3.one; }
-    public class SphereCollider : Collider { public float radius = 0.5f; }
-    public class CapsuleCollider : Collider { public float radius = 0.5f, height = 2f; }
-    public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex; }
-    public class Rigidbody : Component { public bool isKinematic, useGravity = true; public Vector3 velocity; }
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public struct RaycastHit { public Vector3 point, normal; public float distance; public Collider collider; }
-    public static class Physics
-    {
-        public static RaycastHit[] RaycastAll(Vector3 o, Vector3 d, float dist, int mask, QueryTriggerInteraction q) => new RaycastHit[0];
-        public static bool Raycast(Vector3 o, Vector3 d, out RaycastHit hit, float dist) { hit = default; return false; }
-    }
-    public class TerrainData : Object { public Vector3 size; }
-    public class Terrain : Behaviour
-    {
-        public TerrainData terrainData;
-        public static Terrain[] activeTerrains => Object.FindObjectsOfType<Terrain>();
-        public float SampleHeight(Vector3 p) => 0f;
-    }
-}
-
-namespace UnityEngine.Rendering
-{
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum IndexFormat { UInt16, UInt32 }
 }
 
 namespace UnityEngine.SceneManagement
