@@ -50,7 +50,11 @@ namespace S1API.Utils
     public static class EventHelper { public static void AddListener(Action a, UnityEvent e) => e.AddListener(() => a()); }
 }
 
-namespace S1API.Map { }
+namespace S1API.Map
+{
+    /// <summary>Named places of the town; nothing here the mod asks for yet.</summary>
+    internal static class Places { }
+}
 
 namespace S1API.Entities.Interfaces
 {

@@ -192,9 +192,9 @@ namespace UnityEngine.AI
 
 namespace UnityEngine.UI
 {
-    public class Graphic : Behaviour { public Color color = Color.white; public bool raycastTarget = true; }
+    public class Graphic : Behaviour { public Color color = Color.white; public bool raycastTarget = true; public RectTransform rectTransform => transform as RectTransform; }
     public class Image : Graphic { public Sprite sprite; }
-    public class Text : Graphic { public string text = ""; public int fontSize = 14; public TextAnchor alignment; public FontStyle fontStyle; public HorizontalWrapMode horizontalOverflow; }
+    public class Text : Graphic { public string text = ""; public int fontSize = 14; public TextAnchor alignment; public FontStyle fontStyle; public HorizontalWrapMode horizontalOverflow; public bool supportRichText; }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public class Button : Behaviour { public Events.UnityEvent onClick = new Events.UnityEvent(); public bool interactable = true; }
     public class LayoutElement : Behaviour { public float minHeight, preferredHeight, minWidth, preferredWidth, flexibleHeight, flexibleWidth; }
