@@ -64,7 +64,7 @@ namespace MelonHost
         {
             var at = new[] { new Vector3(112f, 0f, -51f), new Vector3(120f, 0f, -45f), new Vector3(112f, 0f, -36f), new Vector3(60f, 0f, 20f) };
             var tex = new Texture2D(at.Length, 1);
-            for (int i = 0; i < at.Length; i++) tex.SetPixel(i, 0, new Color(at[i].x, at[i].y, at[i].z));
+            tex.SetPixels(at.Select(p => new Color(p.x, p.y, p.z)).ToArray());
             var im = Singleton<InstancingManager>.Instance;
             im.BackedInstanceObjects.Clear();
             im.BackedInstanceObjects.Add(new InstanceObjectData { Id = "Tree_Oak", PositionData = tex, InstanceCount = at.Length });
