@@ -1,23 +1,22 @@
 /*
- * Lifts the curfew on the club's lot. Patch puts a postfix on the game's curfew check, and the
- * postfix clears a violation for a player standing where Club.OnLot says the lot is, so the
- * notice Club shows at night holds; off the lot the game's answer stands.
+ * Lifts the game's curfew on the club's lot: a Harmony postfix on CurfewManager.IsViolatingCurfew
+ * clears the answer for a player standing where Club.OnLot holds, so off the lot the curfew still
+ * stops them.
  */
+namespace FortifyNightlife;
+
 using HarmonyLib;
 using Il2CppScheduleOne.Law;
 using Il2CppScheduleOne.PlayerScripts;
 
-namespace FortifyNightlife;
-
-static class ClubCurfew
+internal static class ClubCurfew
 {
-    // A missing method makes Patch throw, which NightCore logs as a warning.
-    public static void Patch(Harmony h) =>
-        h.Patch(AccessTools.Method(typeof(CurfewManager), nameof(CurfewManager.IsViolatingCurfew)),
+    public static void Patch(Harmony h)
+        => h.Patch(AccessTools.Method(typeof(CurfewManager), nameof(CurfewManager.IsViolatingCurfew)),
             postfix: new HarmonyMethod(typeof(ClubCurfew), nameof(Postfix)));
 
-    static void Postfix(Player p, ref bool __result)
+    static void Postfix(Player __0, ref bool __result)
     {
-        if (__result && p != null && Club.OnLot(p.transform.position)) __result = false;
+        if (__result && __0 != null && Club.OnLot(__0.transform.position)) __result = false;
     }
 }

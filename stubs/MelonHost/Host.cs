@@ -25,11 +25,11 @@ namespace MelonHost
         /// <summary>Where the player stands when a game starts: the town square.</summary>
         public static readonly Vector3 Square = new Vector3(60f, 0f, 0f);
 
-        /// <summary>Loads the mod once per process, as MelonLoader does at start.</summary>
-        public static MelonMod Load(string dll = null)
+        /// <summary>Loads the mod once per process, as MelonLoader does at start, from Mods/ unless given.</summary>
+        public static MelonMod Load(Assembly mod = null)
         {
             if (Mod != null) return Mod;
-            ModAssembly = Assembly.LoadFrom(dll ?? Path.Combine(AppContext.BaseDirectory, "Mods", "FortifyNightlife.dll"));
+            ModAssembly = mod ?? Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Mods", "FortifyNightlife.dll"));
             var info = ModAssembly.GetCustomAttribute<MelonInfoAttribute>();
             Mod = (MelonMod)Activator.CreateInstance(info.SystemType);
             Mod.Info = info;
