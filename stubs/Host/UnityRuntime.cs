@@ -1,262 +1,207 @@
-// Stand-in for UnityEngine's runtime services (Time, Input, Screen, GUI, audio, scenes, events, UI, Input System mouse, navmesh), driven by the host runner.
+// Stand-in for the rest of UnityEngine the mod touches (time, input, screen, cursor, camera,
+// scenes, IMGUI, rendering, audio, physics, terrain, navmesh, uGUI, events, Input System): not
+// Unity. Time and Input are driven from outside; draws are recorded; the rest stores what it's given.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
+using System.Linq;
 
 namespace UnityEngine
 {
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Quote = 39, Comma = 44, Minus = 45, Period = 46, Slash = 47,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2,
-    }
-    public enum CursorLockMode { None, Locked, Confined }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
-    /// Clock driven by the runner: Step(dt) is one frame.
     public static class Time
     {
-        public static float time, deltaTime, unscaledTime, unscaledDeltaTime, realtimeSinceStartup;
+        public static float time, deltaTime = 1f / 30f, unscaledTime, unscaledDeltaTime = 1f / 30f, realtimeSinceStartup, timeScale = 1f;
         public static int frameCount;
-        internal static readonly List<(Object o, float at)> Doomed = new();
+        /// <summary>Objects given to Destroy(o, t), gone once their time comes.</summary>
+        internal static readonly List<(Object o, float at)> Doomed = new List<(Object, float)>();
+        /// <summary>For the host runner: one frame of dt seconds, playing audio included.</summary>
         public static void Step(float dt)
         {
-            frameCount++;
             deltaTime = unscaledDeltaTime = dt;
-            time += dt; unscaledTime += dt; realtimeSinceStartup += dt;
+            time += dt; unscaledTime += dt; realtimeSinceStartup += dt; frameCount++;
             AudioSource.Advance(dt);
-            foreach (var d in Doomed.ToArray()) if (d.at <= time) { Doomed.Remove(d); Object.Destroy(d.o); }
+            foreach (var d in Doomed.ToArray()) if (time >= d.at) { Doomed.Remove(d); Object.Destroy(d.o); }
         }
-        public static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f; frameCount = 0; Doomed.Clear(); }
     }
 
-    /// Keys and mouse buttons (Mouse0 + n) set by the runner; "down"/"up" last until EndFrame.
+    public enum KeyCode
+    {
+        None, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Quote = 39, Comma = 44, Minus = 45, Period = 46, Slash = 47,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, Equals = 61,
+        LeftBracket = 91, RightBracket = 93, BackQuote = 96,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, Mouse0 = 323, Mouse1, Mouse2
+    }
+
     public static class Input
     {
-        static readonly HashSet<KeyCode> Held = new(), Down = new(), Up = new(), Clicked = new();
+        static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>(), Down = new HashSet<KeyCode>(), Up = new HashSet<KeyCode>();
         public static Vector3 mousePosition;
         public static bool GetKey(KeyCode k) => Held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => Down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => Up.Contains(k);
         public static bool GetMouseButton(int b) => Held.Contains(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => Down.Contains(KeyCode.Mouse0 + b);
-        public static void Press(KeyCode k) { Held.Add(k); Down.Add(k); }
+        /// <summary>Driver: k goes down this frame and stays held until released.</summary>
+        public static void Press(KeyCode k) { Down.Add(k); Held.Add(k); }
         public static void Hold(KeyCode k) => Held.Add(k);
         public static void Release(KeyCode k) { if (Held.Remove(k)) Up.Add(k); }
-        // Button down this frame at that screen position (origin bottom-left), released at EndFrame.
-        public static void Click(int button, Vector2 screenPos) { mousePosition = screenPos; Press(KeyCode.Mouse0 + button); Clicked.Add(KeyCode.Mouse0 + button); }
-        public static void EndFrame()
-        {
-            Down.Clear(); Up.Clear();
-            foreach (var k in Clicked) Release(k);
-            Clicked.Clear();
-        }
-        public static void Reset() { Held.Clear(); Down.Clear(); Up.Clear(); Clicked.Clear(); mousePosition = default; }
+        /// <summary>Driver: a mouse click this frame at a screen position (origin bottom-left).</summary>
+        public static void Click(int button, Vector2 screen) { mousePosition = screen; Down.Add(KeyCode.Mouse0 + button); Up.Add(KeyCode.Mouse0 + button); }
+        public static void EndFrame() { Down.Clear(); Up.Clear(); }
+        public static void Reset() { EndFrame(); Held.Clear(); }
     }
 
     public static class Screen { public static int width = 1920, height = 1080; }
-    public static class Cursor { public static CursorLockMode lockState; public static bool visible = true; }
+    public enum CursorLockMode { None, Locked, Confined }
+    public static class Cursor { public static CursorLockMode lockState = CursorLockMode.Locked; public static bool visible; }
+    public static class Application { public static bool isPlaying = true; public static string persistentDataPath = "."; }
+    public static class Debug { public static void Log(object o) => Console.WriteLine(o); }
+    public static class Resources { public static void UnloadUnusedAssets() { } }
 
-    public sealed class RectOffset
+    // === IMGUI: every draw is recorded for the host runner's "gui" command and the tests ===
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextClipping { Overflow, Clip }
+    public class RectOffset { public int left, right, top, bottom; public RectOffset() { } public RectOffset(int l, int r, int t, int b) { left = l; right = r; top = t; bottom = b; } }
+    public class GUIStyleState { public Texture2D background; public Color textColor = Color.white; }
+    public class GUIStyle
     {
-        public int left, right, top, bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-    }
-    public sealed class GUIStyleState { public Texture2D background; public Color textColor = Color.black; }
-    public sealed class GUIStyle
-    {
-        public GUIStyleState normal = new();
-        public RectOffset border = new(), padding = new(), margin = new();
-        public int fontSize;
-        public TextAnchor alignment;
-        public FontStyle fontStyle;
-        public bool wordWrap;
+        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
+        public RectOffset border = new RectOffset(), padding = new RectOffset(), margin = new RectOffset();
+        public int fontSize; public FontStyle fontStyle; public TextAnchor alignment; public bool wordWrap, richText; public TextClipping clipping;
         public GUIStyle() { }
-        public GUIStyle(GUIStyle o)
-        {
-            normal = new GUIStyleState { background = o.normal.background, textColor = o.normal.textColor };
-            border = o.border; padding = o.padding; margin = o.margin;
-            fontSize = o.fontSize; alignment = o.alignment; fontStyle = o.fontStyle; wordWrap = o.wordWrap;
-        }
+        public GUIStyle(GUIStyle o) { fontSize = o.fontSize; fontStyle = o.fontStyle; alignment = o.alignment; wordWrap = o.wordWrap; normal.textColor = o.normal.textColor; }
     }
-    public sealed class GUISkin
-    {
-        public GUIStyle label = new() { normal = { textColor = Color.white }, wordWrap = true };
-        public GUIStyle box = new() { normal = { textColor = Color.white }, alignment = TextAnchor.UpperCenter };
-    }
-
-    /// Immediate-mode GUI: every call is recorded in Drawn (the runner clears it before each OnGUI pass).
+    public class GUISkin { public GUIStyle label = new GUIStyle(), box = new GUIStyle(), button = new GUIStyle(); }
     public static class GUI
     {
-        public sealed class Drawing { public string Kind, Text; public Rect Rect; public GUIStyle Style; public Color Color; }
-        public static readonly List<Drawing> Drawn = new();
-        public static Color color = Color.white;
-        public static GUISkin skin = new();
-        static void Rec(string kind, Rect r, string text, GUIStyle s) => Drawn.Add(new Drawing { Kind = kind, Rect = r, Text = text, Style = s, Color = color });
-        public static void Label(Rect r, string text) => Rec("Label", r, text, skin.label);
-        public static void Label(Rect r, string text, GUIStyle s) => Rec("Label", r, text, s);
-        public static void Box(Rect r, string text) => Rec("Box", r, text, skin.box);
+        public struct Drawing { public string Kind; public Rect Rect; public string Text; public Color Color; public override string ToString() => $"{Kind} {Rect}: {Text}"; }
+        public static readonly List<Drawing> Drawn = new List<Drawing>();
+        public static GUISkin skin = new GUISkin();
+        public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+        public static int depth;
+        public static void Label(Rect r, string text, GUIStyle s = null) => Drawn.Add(new Drawing { Kind = "Label", Rect = r, Text = text, Color = s?.normal.background != null ? s.normal.background.GetPixels()[0] : s?.normal.textColor ?? color });
+        public static void Box(Rect r, string text) => Drawn.Add(new Drawing { Kind = "Box", Rect = r, Text = text, Color = color });
     }
 
-    public sealed class AudioClip : Object
+    // === Audio: clips hold their samples; a playing source's time advances with Time.Step ===
+    public class AudioClip : Object
     {
-        float[] _d;
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-        public float length => frequency > 0 ? (float)samples / frequency : 0f;
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new() { name = name, samples = lengthSamples, channels = channels, frequency = frequency, _d = new float[lengthSamples * channels] };
-        public bool SetData(float[] data, int offsetSamples) { int o = offsetSamples * channels; Array.Copy(data, 0, _d, o, Math.Max(0, Math.Min(data.Length, _d.Length - o))); return true; }
-        public bool GetData(float[] data, int offsetSamples) { int o = offsetSamples * channels; Array.Copy(_d, o, data, 0, Math.Max(0, Math.Min(data.Length, _d.Length - o))); return true; }
+        float[] _data;
+        public int samples, channels, frequency;
+        public float length => frequency == 0 ? 0 : (float)samples / frequency;
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, _data = new float[lengthSamples * channels] };
+        public bool SetData(float[] d, int offset) { Array.Copy(d, 0, _data, offset * channels, Math.Min(d.Length, _data.Length - offset * channels)); return true; }
+        public bool GetData(float[] d, int offset) { Array.Copy(_data, offset * channels, d, 0, Math.Min(d.Length, _data.Length - offset * channels)); return true; }
     }
-
-    /// Plays nothing: while playing, time runs with Time.Step, wrapping when looping, stopping at the end otherwise.
-    public sealed class AudioSource : Behaviour
+    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public class AudioSource : Behaviour
     {
-        static readonly List<AudioSource> Playing = new();
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
-        public float spatialBlend { get; set; }
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
-        public bool playOnAwake { get; set; } = true;
-        public float time { get; set; }
-        public bool isPlaying => this && Playing.Contains(this);
-        public void Play() { if (clip && !Playing.Contains(this)) Playing.Add(this); }
+        static readonly List<AudioSource> Playing = new List<AudioSource>();
+        public AudioClip clip; public float volume = 1f, pitch = 1f, spatialBlend, minDistance = 1f, maxDistance = 500f, time, dopplerLevel = 1f, spread;
+        public bool loop, playOnAwake = true, mute; public int priority = 128; public AudioRolloffMode rolloffMode;
+        public bool isPlaying => Playing.Contains(this);
+        public void Play() { time = 0f; if (!isPlaying) Playing.Add(this); }
         public void Stop() { Playing.Remove(this); time = 0f; }
         public void Pause() => Playing.Remove(this);
         internal static void Advance(float dt)
         {
             foreach (var s in Playing.ToArray())
             {
-                if (!s || !s.clip) { Playing.Remove(s); continue; }
-                float len = s.clip.length;
-                s.time += dt;
-                if (s.time < len) continue;
-                if (s.loop && len > 0f) s.time %= len; else s.Stop();
+                if (!s || s.clip == null || s.clip.length <= 0f) { Playing.Remove(s); continue; }
+                s.time += dt * s.pitch;
+                if (s.time >= s.clip.length) { if (s.loop) s.time %= s.clip.length; else s.Stop(); }
             }
         }
     }
+
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene { public string name; public int buildIndex; }
-
+    public struct Scene { public string name; public int buildIndex; public bool isLoaded => name != null; }
     public static class SceneManager
     {
-        static readonly List<string> Seen = new();
-        static Scene _active = new() { name = "", buildIndex = -1 };
+        static Scene _active = new Scene { name = "Menu", buildIndex = 0 };
         public static Scene GetActiveScene() => _active;
-        /// Destroys every root object not kept by DontDestroyOnLoad; build indices follow first-load order.
-        public static void LoadScene(string name)
-        {
-            foreach (var g in GameObject.World.ToArray()) if (g && g.transform.parent == null && !g.Keep) Object.Destroy(g);
-            if (!Seen.Contains(name)) Seen.Add(name);
-            _active = new Scene { name = name, buildIndex = Seen.IndexOf(name) };
-        }
+        /// <summary>Driver: makes the scene active; objects not kept across loads go.</summary>
+        public static void LoadScene(string name) { GameObject.ResetWorld(); _active = new Scene { name = name, buildIndex = name == "Main" ? 1 : 0 }; }
     }
 }
 
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
+    public delegate void UnityAction<T>(T a);
     public class UnityEvent
     {
-        readonly List<UnityAction> _l = new();
+        readonly List<UnityAction> _l = new List<UnityAction>();
         public void AddListener(UnityAction a) => _l.Add(a);
         public void RemoveListener(UnityAction a) => _l.Remove(a);
+        public void RemoveAllListeners() => _l.Clear();
         public void Invoke() { foreach (var a in _l.ToArray()) a(); }
     }
-
-    public class UnityEvent<T0>
+    public class UnityEvent<T>
     {
-        readonly List<UnityAction<T0>> _l = new();
-        public void AddListener(UnityAction<T0> a) => _l.Add(a);
-        public void RemoveListener(UnityAction<T0> a) => _l.Remove(a);
-        public void Invoke(T0 arg) { foreach (var a in _l.ToArray()) a(arg); }
+        readonly List<UnityAction<T>> _l = new List<UnityAction<T>>();
+        public void AddListener(UnityAction<T> a) => _l.Add(a);
+        public void RemoveListener(UnityAction<T> a) => _l.Remove(a);
+        public void Invoke(T v) { foreach (var a in _l.ToArray()) a(v); }
     }
-}
-
-namespace UnityEngine.UI
-{
-    public enum HorizontalWrapMode { Wrap, Overflow }
-
-    public class Graphic : MonoBehaviour
-    {
-        public Color color { get; set; } = Color.white;
-        public RectTransform rectTransform => transform as RectTransform ?? gameObject.AddComponent<RectTransform>();
-    }
-    public class Text : Graphic
-    {
-        public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public HorizontalWrapMode horizontalOverflow { get; set; }
-        public bool supportRichText { get; set; } = true;
-    }
-    public class Image : Graphic { }
-    public class Button : MonoBehaviour
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; } = new();
-        public bool interactable { get; set; } = true;
-    }
-}
-
-namespace UnityEngine.InputSystem
-{
-    public sealed class Mouse
-    {
-        public static Mouse current { get; } = new();
-        public Controls.Vector2Control position { get; } = new();
-    }
-}
-
-namespace UnityEngine.InputSystem.Controls
-{
-    public sealed class Vector2Control { public Vector2 ReadValue() => Input.mousePosition; }
 }
 
 namespace UnityEngine.AI
 {
-    public struct NavMeshHit { public Vector3 position; public float distance; public bool hit; }
-
+    public struct NavMeshHit { public Vector3 position; public bool hit; }
+    /// <summary>The whole flat world counts as walkable here.</summary>
     public static class NavMesh
     {
         public const int AllAreas = -1;
-        // The stand-in navmesh is the surface of the active terrains.
-        public static bool SamplePosition(Vector3 p, out NavMeshHit hit, float maxDistance, int areaMask)
+        public static bool SamplePosition(Vector3 p, out NavMeshHit hit, float range, int mask) { hit = new NavMeshHit { position = new Vector3(p.x, 0f, p.z), hit = true }; return Math.Abs(p.y) <= range; }
+    }
+    /// <summary>Walks straight to its destination at its speed, stepped by the host runner.</summary>
+    public class NavMeshAgent : Behaviour
+    {
+        public float speed = 3.5f, stoppingDistance, radius = 0.5f, angularSpeed = 120f, acceleration = 8f;
+        public bool isStopped, updateRotation = true, updatePosition = true, autoBraking = true;
+        public Vector3 destination { get; set; }
+        public bool hasPath { get; private set; }
+        public bool isOnNavMesh => enabled;
+        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, destination) : 0f;
+        public Vector3 velocity { get; set; }
+        public bool SetDestination(Vector3 d) { destination = d; hasPath = true; return true; }
+        public void ResetPath() => hasPath = false;
+        public bool Warp(Vector3 p) { transform.position = p; hasPath = false; return true; }
+        public static void StepAll(float dt)
         {
-            hit = default;
-            foreach (var t in Terrain.activeTerrains)
+            foreach (var a in Object.FindObjectsOfType<NavMeshAgent>())
             {
-                Vector3 o = t.transform.position, s = t.terrainData != null ? t.terrainData.size : Vector3.zero;
-                if (p.x < o.x || p.x > o.x + s.x || p.z < o.z || p.z > o.z + s.z) continue;
-                var q = new Vector3(p.x, t.SampleHeight(p) + o.y, p.z);
-                float d = Mathf.Abs(q.y - p.y);
-                if (d <= maxDistance && (!hit.hit || d < hit.distance)) hit = new NavMeshHit { position = q, distance = d, hit = true };
+                if (!a.enabled || !a.hasPath || a.isStopped) continue;
+                var p = a.transform.position;
+                var n = Vector3.MoveTowards(p, a.destination, a.speed * dt);
+                if (a.updateRotation && (n - p).sqrMagnitude > 1e-6f) a.transform.rotation = Quaternion.LookRotation(new Vector3(n.x - p.x, 0f, n.z - p.z));
+                a.transform.position = n;
+                if (Vector3.Distance(n, a.destination) <= Math.Max(a.stoppingDistance, 0.05f)) a.hasPath = false;
             }
-            return hit.hit;
         }
     }
+    public class NavMeshObstacle : Behaviour { public bool carving; public Vector3 size, center; }
+}
 
-    public sealed class NavMeshAgent : Behaviour
-    {
-        public Vector3 destination { get; set; }
-        public bool SetDestination(Vector3 target) { destination = target; return true; }
-        public bool Warp(Vector3 p) { transform.position = p; return true; }
-    }
+namespace UnityEngine.UI
+{
+    public class Graphic : Behaviour { public Color color = Color.white; public bool raycastTarget = true; public RectTransform rectTransform => transform as RectTransform; }
+    public class Image : Graphic { public Sprite sprite; }
+    public class Text : Graphic { public string text = ""; public int fontSize = 14; public TextAnchor alignment; public FontStyle fontStyle; public HorizontalWrapMode horizontalOverflow; public bool supportRichText; }
+    public enum HorizontalWrapMode { Wrap, Overflow }
+    public class Button : Behaviour { public Events.UnityEvent onClick = new Events.UnityEvent(); public bool interactable = true; }
+    public class LayoutElement : Behaviour { public float minHeight, preferredHeight, minWidth, preferredWidth, flexibleHeight, flexibleWidth; }
+}
+
+namespace UnityEngine.InputSystem
+{
+    public class Vector2Control { public Vector2 ReadValue() => Input.mousePosition; }
+    public class Mouse { public static Mouse current => new Mouse(); public Vector2Control position = new Vector2Control(); }
 }
