@@ -177,7 +177,7 @@ namespace FortifyNightlife
                 StairsEnd = porchEdge + steps * 0.3f;
                 footAt = new Vector3(0f, -drop, StairsEnd + 0.6f);
                 // Handrails only past 0.45. A drop of 1.0 over a run of 1.8 gives a rail about
-                // 2.06 long pitched about 29 degrees; the cylinder is tipped 90 minus the pitch
+                // 2.06 long pitched about 29 degrees; the cylinder is tipped 90 plus the pitch
                 // from upright and runs 0.9 above the line from porch top to ground, with a 0.9
                 // tall post at each end.
                 if (drop > 0.45f)
@@ -187,7 +187,7 @@ namespace FortifyNightlife
                     float pitch = Mathf.Atan2(drop, run) * Mathf.Rad2Deg;
                     foreach (var s in new[] { -1, 1 })
                     {
-                        FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.9f - drop * 0.5f, porchEdge + run * 0.5f), new Vector3(0.05f, len * 0.5f, 0.05f), gold, new Vector3(90f - pitch, 0f, 0f), false, null);
+                        FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.9f - drop * 0.5f, porchEdge + run * 0.5f), new Vector3(0.05f, len * 0.5f, 0.05f), gold, new Vector3(90f + pitch, 0f, 0f), false, null);
                         FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.45f, porchEdge + 0.05f), new Vector3(0.05f, 0.45f, 0.05f), gold, null, false, null);
                         FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.45f - drop, StairsEnd - 0.1f), new Vector3(0.05f, 0.45f, 0.05f), gold, null, false, null);
                     }

@@ -203,12 +203,14 @@ namespace FybCommon
                 }
                 else if (lead.name != "L|" + Me)
                 {                                       // someone else's lead: take over once its beat is stale
-                    if (now - lead.localPosition.x > 3f) lead.name = "L|" + Me;
+                    // The takeover beats at once but applies from the next Update, which gives the
+                    // old leader its Update to undo its edits first (see Forget).
+                    if (now - lead.localPosition.x > 3f) { lead.name = "L|" + Me; lead.localPosition = new UnityEngine.Vector3(now, 0f, 0f); return; }
                 }
                 bool was = _leader;
                 _leader = lead.name == "L|" + Me;
-                // A mod that stops leading keeps its applied textures in place (see Forget); a
-                // non-leader does nothing further.
+                // A mod that stops leading undoes its edits (see Forget); a non-leader does nothing
+                // further.
                 if (!_leader) { if (was) Forget(); return; }
                 lead.localPosition = new UnityEngine.Vector3(now, 0f, 0f);       // beat
 
@@ -296,8 +298,9 @@ namespace FybCommon
             try
             {
                 // Restore first undoes everything. It restarts instancing itself only when nothing
-                // will be reapplied, since the reapply path restarts after binding new textures.
-                Restore(restart: Live.Count == 0);
+                // will be reapplied; otherwise the reapply path restarts after binding new textures,
+                // or after Restore rebound originals that nothing replaced.
+                bool restored = Restore(restart: Live.Count == 0);
                 if (Live.Count == 0) return;
 
                 InstancingManager im = null;
@@ -347,7 +350,7 @@ namespace FybCommon
                         Sets.Add(new Set { D = d, Orig = orig, Mine = tex });
                         cleared += hit;
                     }
-                    if (cleared > 0)
+                    if (cleared > 0 || restored)
                     {
                         // restart instancing so the new PositionData is bound
                         try
@@ -385,17 +388,19 @@ namespace FybCommon
             FortifyApi.Log($"Trees: {cleared} tree(s) cleared off the lot ({trunks} trunk(s)).");
         }
 
-        // we lost the lead: drop our bookkeeping WITHOUT restoring — the new
-        // leader applies its own now, and we'll not re-apply until we lead again.
+        // we lost the lead: undo our edits so the new leader starts from the
+        // originals, and we'll not re-apply until we lead again.
         private static void Forget()
         {
-            Sets.Clear();
-            Trunks.Clear();
+            Restore(restart: true);
             // Regaining the lead later then forces a full rebuild on the first leading Update.
             _seenVersion = -1f;
         }
 
-        private static void Restore(bool restart)
+        /// <summary>
+        /// True when an original was rebound.
+        /// </summary>
+        private static bool Restore(bool restart)
         {
             bool any = false;
             foreach (var s in Sets)
@@ -433,6 +438,7 @@ namespace FybCommon
                 }
                 catch { }
             }
+            return any;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace FybCommon
         /// <summary>
         /// Frame of the latest press.
         /// </summary>
-        private static int _clickFrame;
+        private static int _clickFrame = -1;
 
         /// <summary>
         /// Once per frame, first thing, before anything's drawn. If the legacy Input
@@ -50,8 +50,9 @@ namespace FybCommon
             // Screen input has its origin bottom-left and GUI top-left, hence the flip.
             _mouse = new Vector2(p.x, Screen.height - p.y);
             // An unconsumed press stays pending one extra frame. Example: pressed at frame 100, it
-            // stays set through frame 101 and is cleared by Capture in frame 102.
-            if (Keys.MouseDown(0))
+            // stays set through frame 101 and is cleared by Capture in frame 102. A later pass in the
+            // frame of the press does not set it again once a Click has consumed it.
+            if (Keys.MouseDown(0) && _clickFrame != Time.frameCount)
             {
                 _click = true;
                 _clickFrame = Time.frameCount;

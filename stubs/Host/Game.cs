@@ -188,9 +188,10 @@ namespace Il2CppScheduleOne.Instancing
     public class InstancingManager : DevUtilities.Singleton<InstancingManager>
     {
         public Il2CppSystem.Collections.Generic.List<InstanceObjectData> BackedInstanceObjects = new Il2CppSystem.Collections.Generic.List<InstanceObjectData>();
-        public bool Instancing = true;
-        public void DisableInstancing() => Instancing = false;
-        public void EnableInstancing() => Instancing = true;
+        /// <summary>The textures instancing draws from, taken when it is enabled.</summary>
+        public System.Collections.Generic.List<Texture2D> Drawing = new();
+        public void DisableInstancing() => Drawing.Clear();
+        public void EnableInstancing() => Drawing = BackedInstanceObjects.ConvertAll(d => d.PositionData);
     }
 }
 

@@ -41,13 +41,16 @@ namespace MelonHost
         }
 
         /// <summary>
-        /// Starts (or restarts) a game: the Main scene with the local player on the square, the
+        /// Starts (or restarts) a game: the Main scene on flat terrain, the local player on the square, the
         /// town's trees, the mod's NPCs and phone apps, the lobby when there is one, then the save.
         /// </summary>
         public static void StartGame(string save, bool guest = false, string lobby = null)
         {
             if (Singleton<LoadManager>.Instance.IsGameLoaded) Singleton<LoadManager>.Instance.ExitToMenu();
             SceneManager.LoadScene("Main");
+            var ground = new GameObject("Terrain").AddComponent<Terrain>();
+            ground.transform.position = new Vector3(-500f, 0f, -500f);
+            ground.terrainData = new TerrainData();
             Player.Spawn(Square);
             Trees();
             S1API.Entities.NPC.CreateAll(ModAssembly);
@@ -68,6 +71,7 @@ namespace MelonHost
             var im = Singleton<InstancingManager>.Instance;
             im.BackedInstanceObjects.Clear();
             im.BackedInstanceObjects.Add(new InstanceObjectData { Id = "Tree_Oak", PositionData = tex, InstanceCount = at.Length });
+            im.EnableInstancing();
         }
 
         /// <summary>One frame: time and the game clock, NPC movement, then the mod's frame calls.</summary>

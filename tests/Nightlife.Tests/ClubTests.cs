@@ -133,6 +133,10 @@ namespace Nightlife.Tests
             Assert.Equal(8, ClubBuild.DanceSpots.Count);
             Assert.Null(GameObject.Find("Afterglow_ForSale"));
             Assert.True(Club.OnLot(Inside));
+            // The handrails fall away from the porch with the steps.
+            var rail = ClubBuild.Root.GetComponentsInChildren<Transform>(true).First(c => c.localScale.x == 0.05f && c.localScale.y > 0.5f && Mathf.Abs(c.localPosition.x) == 1.5f);
+            var along = rail.localRotation * Vector3.up;
+            Assert.True(along.y * along.z < 0f);
         }
 
         [Fact]
@@ -142,6 +146,27 @@ namespace Nightlife.Tests
             var px = Singleton<InstancingManager>.Instance.BackedInstanceObjects[0].PositionData.GetPixels();
             Assert.Equal(-5000f, px[0].g);
             Assert.Equal(0f, px[3].g);
+            // Clearings that no longer cover a tree: the original is bound and drawn again.
+            var im = Singleton<InstancingManager>.Instance;
+            FortifyApi.AddTreeClearing("nightlife_club", new Vector3(-400f, 0f, -400f), 17f);
+            FortifyApi.AddTreeClearing("nightlife_front", new Vector3(-400f, 0f, -400f), 7f);
+            Host.Frame();
+            Assert.Equal(0f, im.BackedInstanceObjects[0].PositionData.GetPixels()[0].g);
+            Assert.Same(im.BackedInstanceObjects[0].PositionData, im.Drawing[0]);
+        }
+
+        [Fact]
+        public void TreesComeBackWhenAnotherModTakesTheLead()
+        {
+            BuyAtSign();
+            var root = GameObject.Find("WS_TreeClearings").transform;
+            var lead = Enumerable.Range(0, root.childCount).Select(root.GetChild).First(c => c.name.StartsWith("L|"));
+            lead.name = "L|Other";
+            lead.localPosition = new Vector3(Time.unscaledTime, 0f, 0f);
+            Host.Frame();
+            var im = Singleton<InstancingManager>.Instance;
+            Assert.Equal(0f, im.BackedInstanceObjects[0].PositionData.GetPixels()[0].g);
+            Assert.Same(im.BackedInstanceObjects[0].PositionData, im.Drawing[0]);
         }
 
         [Fact]

@@ -248,6 +248,7 @@ namespace Nightlife.Tests
             Assert.True(Ui.Hover(r));
             Assert.False(Ui.Button(new Rect(0f, 0f, 10f, 10f), "elsewhere"));
             Assert.True(Ui.Button(r, "here"));
+            Ui.Capture();              // the frame's next OnGUI pass
             Assert.False(Ui.Click(r));
             Input.EndFrame();
             Input.Click(0, new Vector2(110f, Screen.height - 110f));
