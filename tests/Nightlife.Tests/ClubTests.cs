@@ -143,11 +143,11 @@ namespace Nightlife.Tests
         public void TreesOnTheLotAreSunkAndOthersStay()
         {
             BuyAtSign();
-            var px = Singleton<InstancingManager>.Instance.BackedInstanceObjects[0].PositionData.GetPixels();
+            var im = Singleton<InstancingManager>.Instance;
+            var px = im.BackedInstanceObjects[0].PositionData.GetPixels();
             Assert.Equal(-5000f, px[0].g);
             Assert.Equal(0f, px[3].g);
             // Clearings that no longer cover a tree: the original is bound and drawn again.
-            var im = Singleton<InstancingManager>.Instance;
             FortifyApi.AddTreeClearing("nightlife_club", new Vector3(-400f, 0f, -400f), 17f);
             FortifyApi.AddTreeClearing("nightlife_front", new Vector3(-400f, 0f, -400f), 7f);
             Host.Frame();
