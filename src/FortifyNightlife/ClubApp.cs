@@ -85,7 +85,7 @@ public sealed class ClubApp : PhoneApp
         _rows.Clear();
         // Row i sits 168 + 60·i down from the top, with 56 high rows and 4 gaps, so the sixth row
         // (i = 5) starts at 468.
-        for (var i = 0; i < 6; i++)
+        for (var i = 0; i < Club.UpgradeCount; i++)
         {
             var row = new GameObject("Up" + i);
             row.transform.SetParent(panel.transform, false);
@@ -180,7 +180,7 @@ public sealed class ClubApp : PhoneApp
         var owned = ok && Club.Owned;
         if (_buyGo != null) _buyGo.SetActive(ok && !owned);
         // N0 prints the price with group separators, such as 75,000 under a comma culture.
-        if (_buyText != null && ok) _buyText.text = $"Buy for ${75000f:N0}";
+        if (_buyText != null && ok) _buyText.text = $"Buy for ${Club.Price:N0}";
         if (_buyMsg != null) { _buyMsg.gameObject.SetActive(ok && !owned); _buyMsg.text = _buyNote ?? ""; }
         foreach (var r in _rows)
             if (r.name != null)
@@ -192,7 +192,7 @@ public sealed class ClubApp : PhoneApp
             return;
         }
         var st = Club.State;
-        if (!owned) _status.text = $"Afterglow nightclub is for sale: <b>${75000f:N0}</b>.\nNot through the estate agent: buy it here, or at the For Sale sign {Club.Current.Where} (press {NightCore.Key()}).";
+        if (!owned) _status.text = $"Afterglow nightclub is for sale: <b>${Club.Price:N0}</b>.\nNot through the estate agent: buy it here, or at the For Sale sign {Club.Current.Where} (press {NightCore.Key()}).";
         else _status.text = $"{(Club.OpenHours ? "<color=#7CFC9A><b>OPEN</b></color> until 4 AM" : "Closed. Doors open at 9 PM")}   -   Now playing: {ClubMusic.Now}\n"
             + $"Popularity {st.Popularity:0}/100   -   about {Club.GuestsTonight()} guests a night\n"
             + $"Last night: {st.LastGuests} guests, ${st.LastTake:N0}   -   {st.Nights} nights, ${st.Earned:N0} total\n"

@@ -109,9 +109,8 @@ internal static class Menus
         FybCommon.FortifyApi.UiText(new Rect(r.x, r.y + 10, r.width, 36), "OFFICE SAFE", 24, new Color(0.95f, 0.78f, 0.35f), TextAnchor.MiddleCenter, true);
 
         var s = Club.State;
-        // The cut shown is a fixed 10 formatted with no decimals, not a value read from Club.
         FybCommon.FortifyApi.UiText(new Rect(r.x + 20, r.y + 50, r.width - 40, 60),
-            $"Cash in here tonight comes back into your bank, clean, when the club closes at 4 AM ({10f:0}% cut).\n" +
+            $"Cash in here tonight comes back into your bank, clean, when the club closes at 4 AM ({Club.Cut * 100:0}% cut).\n" +
             $"In the safe: ${s.Pending:N0} of ${Club.LaunderCap:N0}.   Your cash: ${World.Cash:N0}",
             15, Color.white, TextAnchor.MiddleCenter, true);
 
