@@ -115,14 +115,13 @@ internal static class ClubTerrace
             // the flight is 13.6 m long in plan. With 33 steps, 13.6 / 33 ≈ 0.41, so run stays
             // 0.29.
             float run = Mathf.Min(0.29f, 13.6f / steps);
-            // topZ is the z of the flight's low end, not the landing edge TopZ: −5.2 + 33 × 0.29 ≈
-            // 4.37.
-            float topZ = TopZ + steps * run;
-            Foot = new Vector3(12.9f, g0, topZ + 0.7f);
+            // bottomZ is the z of the flight's low end: −5.2 + 33 × 0.29 ≈ 4.37.
+            float bottomZ = TopZ + steps * run;
+            Foot = new Vector3(12.9f, g0, bottomZ + 0.7f);
             float halfW = (StairX1 - StairX0) * 0.5f;
             // x = 12.9 is the flight's centre line, the same x where g0 was sampled.
             float x = (StairX0 + StairX1) * 0.5f;
-            // Tread i sits i risers above g0. i = 1 is the lowest, ending at topZ, and i = steps
+            // Tread i sits i risers above g0. i = 1 is the lowest, ending at bottomZ, and i = steps
             // is the top tread, whose near edge lies on TopZ against the landing.
             for (int i = 1; i <= steps; i++)
             {
@@ -133,54 +132,54 @@ internal static class ClubTerrace
                     new Vector3(halfW * 2, 0.05f, run + 0.02f), grate);
             }
             // An invisible ramp along the flight, so the climb walks smoothly over the treads.
-            float run_ = Mathf.Sqrt(rise * rise + steps * run * (steps * run));
-            var diagonal = new Vector3(0, rise, -steps * run); var ad = diagonal.normalized;
+            float slopeLength = Mathf.Sqrt(rise * rise + steps * run * (steps * run));
+            var slope = new Vector3(0, rise, -steps * run).normalized;
             // The flight climbs toward −z, so the diagonal is (0, rise, −length). The negated
             // cross product of that direction with +x is the slope's upward normal, so the
             // rotation aligns local z with the slope and local y with its normal.
-            Quaternion rot = Quaternion.LookRotation(ad, Vector3.Cross(ad, Vector3.right) * -1);
+            Quaternion rot = Quaternion.LookRotation(slope, Vector3.Cross(slope, Vector3.right) * -1);
             // The straight line from the foot to the landing touches each tread's top only at its
             // landing-side edge and runs up to a riser below it elsewhere. Lifting the centre by
             // 0.6 of a riser keeps the ramp's surface above most of every tread.
-            var rampC2 = new Vector3(x, g0 + rise * 0.5f + riseH * 0.6f, TopZ + steps * run * 0.5f);
+            var rampCentre = new Vector3(x, g0 + rise * 0.5f + riseH * 0.6f, TopZ + steps * run * 0.5f);
             var up = rot * Vector3.up;
             // Shifting back along the normal by half the 0.12 thickness puts the collider's top
             // face on that lifted line. The extra 0.2 in length reaches 0.1 m past each end.
-            Box(p, "TerraceRamp", rampC2 - up * 0.06f, rot, new Vector3(halfW * 2, 0.12f, run_ + 0.2f));
+            Box(p, "TerraceRamp", rampCentre - up * 0.06f, rot, new Vector3(halfW * 2, 0.12f, slopeLength + 0.2f));
             // Stringer beams under each edge sell the ramp as structure rather than a surface.
             foreach (float sx in new[] { StairX0 + 0.04f, StairX1 - 0.04f })
-                FortifyApi.Part(p, PrimitiveType.Cube, rampC2 - up * 0.18f +
-                        new Vector3((sx - x), 0, 0), new Vector3(0.06f, 0.3f, run_), steel).transform.localRotation = rot;
+                FortifyApi.Part(p, PrimitiveType.Cube, rampCentre - up * 0.18f +
+                        new Vector3((sx - x), 0, 0), new Vector3(0.06f, 0.3f, slopeLength), steel).transform.localRotation = rot;
             // Handrail line on the open east side, 0.95 m straight up from the ramp centre and
             // running parallel to the slope.
-            var guard = rampC2 + new Vector3(StairX1 - 0.05f - x, 0.95f, 0);
-            // A Unity cylinder is 2 units tall along its local y, so a y scale of run_ × 0.5 gives
-            // a rail of length run_. The extra 90° about x turns that y axis onto the slope
-            // direction.
-            FortifyApi.Part(p, PrimitiveType.Cylinder, guard, new Vector3(0.05f, run_ * 0.5f, 0.05f), gold)
+            var guard = rampCentre + new Vector3(StairX1 - 0.05f - x, 0.95f, 0);
+            // A Unity cylinder is 2 units tall along its local y, so a y scale of slopeLength × 0.5
+            // gives a rail of length slopeLength. The extra 90° about x turns that y axis onto the
+            // slope direction.
+            FortifyApi.Part(p, PrimitiveType.Cylinder, guard, new Vector3(0.05f, slopeLength * 0.5f, 0.05f), gold)
                 .transform.localRotation = rot * Quaternion.Euler(90, 0, 0);
             // Invisible 1.5 m wall under and along the handrail, so the open side of the flight
             // can't be stepped off.
-            Box(p, "StairGuard", guard + new Vector3(0.02f, -0.35f, 0), rot, new Vector3(0.08f, 1.5f, run_));
+            Box(p, "StairGuard", guard + new Vector3(0.02f, -0.35f, 0), rot, new Vector3(0.08f, 1.5f, slopeLength));
             var stairLed = FortifyApi.Emissive("terrace_led",
                 new Color(1f, 0.75f, 0.4f), new Color(3f, 2f, 0.9f), 0.5f);
             // Thin emissive strip tucked just under and inside the handrail, rotated to follow the
             // slope.
             FortifyApi.Part(p, PrimitiveType.Cube, guard + new Vector3(-0.04f, -0.06f, 0),
-                new Vector3(0.03f, 0.025f, run_), stairLed).transform.localRotation = rot;
+                new Vector3(0.03f, 0.025f, slopeLength), stairLed).transform.localRotation = rot;
             // Lamps at the foot of the flight, halfway up and over the landing.
             foreach (var lp in new[]
             {
-                new Vector3(x, g0 + 2.4f, topZ - 0.4f), new Vector3(x, g0 + rise * 0.5f + 2.2f, TopZ + steps * run * 0.5f),
+                new Vector3(x, g0 + 2.4f, bottomZ - 0.4f), new Vector3(x, g0 + rise * 0.5f + 2.2f, TopZ + steps * run * 0.5f),
                 new Vector3(x, 8.4f, -5.95f)
             })
             {
-                // One lamp each near the flight's low end (topZ − 0.4), midway along it, and above
+                // One lamp each near the flight's low end (bottomZ − 0.4), midway along it, and above
                 // the landing, whose centre is at z −5.95.
-                var lp2 = new GameObject("StairLamp");
-                lp2.transform.SetParent(p, false);
-                lp2.transform.localPosition = lp;
-                var light = lp2.AddComponent<Light>();
+                var lamp = new GameObject("StairLamp");
+                lamp.transform.SetParent(p, false);
+                lamp.transform.localPosition = lp;
+                var light = lamp.AddComponent<Light>();
                 light.type = LightType.Point;
                 light.range =            6f;
                 light.intensity =        1.6f;
@@ -192,11 +191,11 @@ internal static class ClubTerrace
             {
                 // Posts stand every 1.2 m, from just inside the low end toward the landing. The
                 // break drops any post that would fall past TopZ onto the landing.
-                float z = topZ - 0.1f - i * 1.2f;
+                float z = bottomZ - 0.1f - i * 1.2f;
                 if (z < TopZ) break;
-                // Height of the slope line at z: 0 above g0 at topZ, rising linearly to rise at
+                // Height of the slope line at z: 0 above g0 at bottomZ, rising linearly to rise at
                 // TopZ. The post's 1 m cylinder stands from h to h + 1.
-                float h = g0 + (topZ - z) / (steps * run) * rise;
+                float h = g0 + (bottomZ - z) / (steps * run) * rise;
                 FortifyApi.Part(p, PrimitiveType.Cylinder, new Vector3(StairX1 - 0.05f, h + 0.5f, z),
                     new Vector3(0.035f, 0.5f, 0.035f), steel);
                 // Ground is sampled at the support's own spot, since it can differ from g0 along
@@ -235,39 +234,39 @@ internal static class ClubTerrace
             if (oldParapet != null) oldParapet.gameObject.SetActive(false);
 
             // ---- deck: where the flat roof used to be --------------------------------
-            float xs = 9f, zs = 12f;
             var parapetMat = FortifyApi.Mat("club_trim", new Color(0.12f, 0.1f, 0.14f), 0.6f, 0.6f);
-            // Here zs (12) is used as the deck's half-extent in x and xs (9) as its half-extent in
-            // z. The x = 12 edge is split at the landing: 9 − (−5.2) = 14.2 covers z −5.2..9, and
-            // −6.7 + 9 = 2.3 covers z −9..−6.7, leaving the landing's 1.5 m opening.
-            float west = xs - TopZ, east = LandingZ + xs;
+            // The deck spans the club's roof, ClubBuild.HalfX (12) either side in x and
+            // ClubBuild.HalfZ (9) in z. The x = 12 edge is split at the landing: 9 − (−5.2) = 14.2
+            // covers z −5.2..9, and −6.7 + 9 = 2.3 covers z −9..−6.7, leaving the landing's 1.5 m
+            // opening.
+            float frontLength = ClubBuild.HalfZ - TopZ, backLength = LandingZ + ClubBuild.HalfZ;
             // Centred on z (9 + −5.2) / 2 = 1.9, the middle of the 14.2 m piece.
-            var parapet_pc = new Vector3(zs, Roof + 0.3f, (xs + TopZ) * 0.5f);
-            FortifyApi.Part(p, PrimitiveType.Cube, parapet_pc, new Vector3(0.2f, 0.6f, west), parapetMat);
-            FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(zs, Roof + 0.3f, (LandingZ - xs) * 0.5f),
-                new Vector3(0.2f, 0.6f, east), parapetMat);
+            FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(ClubBuild.HalfX, Roof + 0.3f, (ClubBuild.HalfZ + TopZ) * 0.5f),
+                new Vector3(0.2f, 0.6f, frontLength), parapetMat);
+            FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(ClubBuild.HalfX, Roof + 0.3f, (LandingZ - ClubBuild.HalfZ) * 0.5f),
+                new Vector3(0.2f, 0.6f, backLength), parapetMat);
             // Guard rails around the terrace's edge, open where the landing meets it.
-            Rail(p, new Vector3(-zs, 0, -xs), new Vector3(zs, 0, -xs), steel);
-            Rail(p, new Vector3(-zs, 0, xs), new Vector3(zs, 0, xs), steel);
-            Rail(p, new Vector3(-zs, 0, -xs), new Vector3(-zs, 0, xs), steel);
-            Rail(p, new Vector3(zs, 0, TopZ), new Vector3(zs, 0, xs), steel);
-            Rail(p, new Vector3(zs, 0, -xs), new Vector3(zs, 0, LandingZ), steel);
+            Rail(p, new Vector3(-ClubBuild.HalfX, 0, -ClubBuild.HalfZ), new Vector3(ClubBuild.HalfX, 0, -ClubBuild.HalfZ), steel);
+            Rail(p, new Vector3(-ClubBuild.HalfX, 0, ClubBuild.HalfZ), new Vector3(ClubBuild.HalfX, 0, ClubBuild.HalfZ), steel);
+            Rail(p, new Vector3(-ClubBuild.HalfX, 0, -ClubBuild.HalfZ), new Vector3(-ClubBuild.HalfX, 0, ClubBuild.HalfZ), steel);
+            Rail(p, new Vector3(ClubBuild.HalfX, 0, TopZ), new Vector3(ClubBuild.HalfX, 0, ClubBuild.HalfZ), steel);
+            Rail(p, new Vector3(ClubBuild.HalfX, 0, -ClubBuild.HalfZ), new Vector3(ClubBuild.HalfX, 0, LandingZ), steel);
 
             // Decking in planks.
             FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(0, Roof + 0.03f, 2.8f),
-                new Vector3(zs * 2 - 0.6f, 0.06f, 11.6f), decking, collide: true, name: "TerraceDeck");
+                new Vector3(ClubBuild.HalfX * 2 - 0.6f, 0.06f, 11.6f), decking, collide: true, name: "TerraceDeck");
             // Dark seams every 1.2 m from x −11.1 while below 11.5, 19 in all. Each is 4 mm thick
             // and centred at Roof + 0.062, so it sits on the deck's top face at Roof + 0.06.
-            for (float bx = -zs + 0.9f; bx < zs - 0.5f; bx += 1.2f)
+            for (float bx = -ClubBuild.HalfX + 0.9f; bx < ClubBuild.HalfX - 0.5f; bx += 1.2f)
                 FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(bx, Roof + 0.062f, 2.8f),
                     new Vector3(0.03f, 0.004f, 11.6f), deckDark);
             // A strip of decking by the head of the stairs.
-            FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(zs - 1.2f, Roof + 0.03f, -4.85f),
+            FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(ClubBuild.HalfX - 1.2f, Roof + 0.03f, -4.85f),
                 new Vector3(2.0f, 0.06f, 3.7f), decking, collide: true);
 
             // Lounge sets across the deck.
-            foreach (float lz in new[] { -7f, 0f, 7f })
-                Lounge(p, new Vector3(lz, Roof + 0.06f, 3.6f), velvet, glass, gold, flip: lz < 0);
+            foreach (float lx in new[] { -7f, 0f, 7f })
+                Lounge(p, new Vector3(lx, Roof + 0.06f, 3.6f), velvet, glass, gold, flip: lx < 0);
 
             // Bar along the east end, stocked with the club's glow bottles.
             FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(9.6f, Roof + 0.55f, -1.6f),
@@ -288,12 +287,12 @@ internal static class ClubTerrace
             foreach (float px in new[] { -9f, -3f, 3f, 9f })
             {
                 // Planters sit 0.6 m in from the far edge at z = 9.
-                FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(px, Roof + 0.35f, xs - 0.6f),
+                FortifyApi.Part(p, PrimitiveType.Cube, new Vector3(px, Roof + 0.35f, ClubBuild.HalfZ - 0.6f),
                     new Vector3(2.2f, 0.6f, 0.6f), planter, collide: true);
                 // Five foliage spheres per planter, 0.42 m apart; those at even j (−2, 0, 2) sit
                 // 0.08 m higher for an uneven top.
                 for (int j = -2; j <= 2; j++)
-                    FortifyApi.Part(p, PrimitiveType.Sphere, new Vector3(px + j * 0.42f, Roof + 0.8f + (j % 2 == 0 ? 0.08f : 0f), xs - 0.6f),
+                    FortifyApi.Part(p, PrimitiveType.Sphere, new Vector3(px + j * 0.42f, Roof + 0.8f + (j % 2 == 0 ? 0.08f : 0f), ClubBuild.HalfZ - 0.6f),
                         new Vector3(0.6f, 0.55f, 0.5f), leafMat);
             }
 
@@ -311,10 +310,10 @@ internal static class ClubTerrace
                 FortifyApi.Part(p, PrimitiveType.Cylinder, b + new Vector3(0, 1.1f, 0), new Vector3(0.08f, 1.1f, 0.08f), steel, collide: true);
                 FortifyApi.Part(p, PrimitiveType.Cylinder, b + new Vector3(0, 2.05f, 0), new Vector3(0.32f, 0.15f, 0.32f), heat);
                 FortifyApi.Part(p, PrimitiveType.Cylinder, b + new Vector3(0, 2.28f, 0), new Vector3(0.95f, 0.04f, 0.95f), steel);
-                var eg = new GameObject("HeaterGlow");
-                eg.transform.SetParent(p, false);
-                eg.transform.localPosition = b + new Vector3(0, 1.7f, 0);
-                var light = eg.AddComponent<Light>();
+                var glow = new GameObject("HeaterGlow");
+                glow.transform.SetParent(p, false);
+                glow.transform.localPosition = b + new Vector3(0, 1.7f, 0);
+                var light = glow.AddComponent<Light>();
                 light.type = LightType.Point;
                 light.range =            7f;
                 light.intensity =        2.6f;
@@ -326,8 +325,8 @@ internal static class ClubTerrace
             // String lights along the roof: masts at the corners, strands sagging between.
             var mastTop = new[]
             {
-                new Vector3(-zs + 0.4f, Roof, -2.6f), new Vector3(zs - 0.4f, Roof, -2.6f),
-                new Vector3(-zs + 0.4f, Roof, xs - 0.3f), new Vector3(zs - 0.4f, Roof, xs - 0.3f)
+                new Vector3(-ClubBuild.HalfX + 0.4f, Roof, -2.6f), new Vector3(ClubBuild.HalfX - 0.4f, Roof, -2.6f),
+                new Vector3(-ClubBuild.HalfX + 0.4f, Roof, ClubBuild.HalfZ - 0.3f), new Vector3(ClubBuild.HalfX - 0.4f, Roof, ClubBuild.HalfZ - 0.3f)
             };
             // Each mast is 3.2 m tall (a y scale of 1.6 on the 2-unit cylinder) and stands at a
             // deck corner: x ±11.6, z −2.6 and 8.7.
@@ -370,52 +369,52 @@ internal static class ClubTerrace
                 new Color(1f, 0.85f, 0.55f), new Color(3f, 2.2f, 1.1f), 0.5f));
 
             // Overhead fill and a VIP sign at the steps.
-            var ov = new GameObject("TerraceGlow");
-            ov.transform.SetParent(p, false);
+            var fill = new GameObject("TerraceGlow");
+            fill.transform.SetParent(p, false);
             // One broad fill light 2.6 m above the deck, with an 18 m range to cover most of the
             // 24 × 18 m roof.
-            ov.transform.localPosition = new Vector3(0, Roof + 2.6f, 3f);
-            var light2 = ov.AddComponent<Light>();
-            light2.type = LightType.Point;
-            light2.range =            18f;
-            light2.intensity =        2.0f;
-            light2.color =            new Color(1f, 0.8f, 0.55f);
-            light2.shadows =          LightShadows.None;
+            fill.transform.localPosition = new Vector3(0, Roof + 2.6f, 3f);
+            var fillLight = fill.AddComponent<Light>();
+            fillLight.type = LightType.Point;
+            fillLight.range =            18f;
+            fillLight.intensity =        2.0f;
+            fillLight.color =            new Color(1f, 0.8f, 0.55f);
+            fillLight.shadows =          LightShadows.None;
 
             // The sign glows amber, lit by its own lamp.
-            var vipT = new GameObject("VipSign").transform;
-            vipT.SetParent(p, false);
+            var vipSign = new GameObject("VipSign").transform;
+            vipSign.SetParent(p, false);
             // The sign's frame is turned 90° about y, so the position passed to Neon below is in
             // that turned frame, not in the club's axes.
-            vipT.localPosition = new Vector3(12.16f, 0, 0); vipT.localRotation = Quaternion.Euler(0, 90, 0);
+            vipSign.localPosition = new Vector3(12.16f, 0, 0); vipSign.localRotation = Quaternion.Euler(0, 90, 0);
             // For example, with g0 = 0, vipY = max(2.4, 3) = 3.
             float vipY = Mathf.Max(2.4f, g0 + 3f);          // at eye level on the flight — no ladder
-            // With topZ ≈ 4.37, vipZ = min(7.6, 5.97) = 5.97. The sign's lamp below uses these
+            // With bottomZ ≈ 4.37, vipZ = min(7.6, 5.97) = 5.97. The sign's lamp below uses these
             // numbers directly in club space, at the stair's east edge.
-            float vipZ = Mathf.Min(7.6f, topZ + 1.6f);      // up off the rail's end or it reads as the gate
-            ClubBuild.Neon(vipT, "VIP", new Vector3(vipZ, vipY, 0.02f), 1f, new Color(1f, 0.75f, 0.2f), new Color(5f, 3.2f, 0.7f));
+            float vipZ = Mathf.Min(7.6f, bottomZ + 1.6f);      // up off the rail's end or it reads as the gate
+            ClubBuild.Neon(vipSign, "VIP", new Vector3(vipZ, vipY, 0.02f), 1f, new Color(1f, 0.75f, 0.2f), new Color(5f, 3.2f, 0.7f));
             var vip = new GameObject("VipGlow");
             vip.transform.SetParent(p, false);
             vip.transform.localPosition = new Vector3(StairX1 - 0.15f, vipY + 0.5f, vipZ);
-            var light3 = vip.AddComponent<Light>();
-            light3.type = LightType.Point;
-            light3.range =            6;
-            light3.intensity =        1.8f;
-            light3.color =            new Color(1f, 0.7f, 0.25f);
-            light3.shadows =          LightShadows.None;
+            var vipLight = vip.AddComponent<Light>();
+            vipLight.type = LightType.Point;
+            vipLight.range =            6;
+            vipLight.intensity =        1.8f;
+            vipLight.color =            new Color(1f, 0.7f, 0.25f);
+            vipLight.shadows =          LightShadows.None;
             // A pair of gold bollards at x 12.3 and 13.8, 0.4 m past the flight's low end. Each
             // stands on its own ground height with a ball on top.
-            foreach (float zz in new[] { 12.3f, 13.8f })
+            foreach (float bollardX in new[] { 12.3f, 13.8f })
             {
-                float gz = LocalGround(zz, topZ + 0.4f);
-                FortifyApi.Part(p, PrimitiveType.Cylinder, new Vector3(zz, gz + 0.5f, topZ + 0.4f),
+                float gz = LocalGround(bollardX, bottomZ + 0.4f);
+                FortifyApi.Part(p, PrimitiveType.Cylinder, new Vector3(bollardX, gz + 0.5f, bottomZ + 0.4f),
                     new Vector3(0.07f, 0.5f, 0.07f), gold);
-                FortifyApi.Part(p, PrimitiveType.Sphere, new Vector3(zz, gz + 1.02f, topZ + 0.4f),
+                FortifyApi.Part(p, PrimitiveType.Sphere, new Vector3(bollardX, gz + 1.02f, bottomZ + 0.4f),
                     Vector3.one * 0.12f, gold);
             }
 
             // Summary for the log, e.g. "33 steps from 0.0 m, foot of the stairs at z 4.4".
-            NightCore.Log.Msg($"Club: rooftop terrace up ({steps} steps from {g0:0.0} m, foot of the stairs at z {topZ:0.0}).");
+            NightCore.Log.Msg($"Club: rooftop terrace up ({steps} steps from {g0:0.0} m, foot of the stairs at z {bottomZ:0.0}).");
         }
         catch (System.Exception ex) { NightCore.Log.Warning("Club: couldn't build the rooftop terrace (" + ex.Message + ")."); }
     }
