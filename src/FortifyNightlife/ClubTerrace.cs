@@ -352,10 +352,10 @@ internal static class ClubTerrace
                     float t = (float)i / segs;
                     // Parabolic sag 2.8·t·(1−t): zero at both masts and 0.7 m at mid-span.
                     var pt = Vector3.Lerp(a, b, t); pt.y -= 2.8f * t * (1 - t);
-                    Mesh3.Tube(wires, wireTris, prev, pt, 0.008f, 4);
+                    MeshShapes.Tube(wires, wireTris, prev, pt, 0.008f, 4);
                     // One bulb hangs 6 cm below each segment's end point, so the start point a
                     // gets none and the end point b gets one.
-                    Mesh3.Bulb(bulbs, bulbTris, pt + Vector3.down * 0.06f, 0.045f);
+                    MeshShapes.Bulb(bulbs, bulbTris, pt + Vector3.down * 0.06f, 0.045f);
                     prev = pt;
                 }
             }
@@ -364,8 +364,8 @@ internal static class ClubTerrace
             Strand(mastTop[0], mastTop[3]); Strand(mastTop[1], mastTop[2]);
             Strand(mastTop[0], mastTop[1]); Strand(mastTop[2], mastTop[3]);
             Strand(mastTop[0], mastTop[2]); Strand(mastTop[1], mastTop[3]);
-            Mesh3.Make(p, "TerraceWires", wires, wireTris, steel);
-            Mesh3.Make(p, "TerraceBulbs", bulbs, bulbTris, FortifyApi.Emissive("terrace_bulb",
+            MeshShapes.Make(p, "TerraceWires", wires, wireTris, steel);
+            MeshShapes.Make(p, "TerraceBulbs", bulbs, bulbTris, FortifyApi.Emissive("terrace_bulb",
                 new Color(1f, 0.85f, 0.55f), new Color(3f, 2.2f, 1.1f), 0.5f));
 
             // Overhead fill and a VIP sign at the steps.

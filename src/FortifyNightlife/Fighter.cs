@@ -1,6 +1,6 @@
 /*
  * Wraps one combatant, either a cartel goon or an S1API NPC, behind one set of members so callers
- * can treat both alike. Each accessor uses Own when it is set, falls back to Goon otherwise, and
+ * can treat both alike. Each accessor uses Npc when it is set, falls back to Goon otherwise, and
  * turns any exception into a default such as null, false, zero or Vector3.zero. The game's NPC
  * component, reached through Native, feeds Health, Combat and Gun. A caller sets Weapon; then
  * Attack or AttackNpc arms the fighter if nothing ranged is in hand, starts the attack and sets
@@ -16,7 +16,7 @@ using S1API.Cartel;
 internal sealed class Fighter
 {    
     public readonly CartelGoon Goon;
-    public readonly NPC Own;
+    public readonly NPC Npc;
 
     public string Weapon;
     /// <summary>
@@ -36,12 +36,12 @@ internal sealed class Fighter
 
 
     // The game's own NPC behaviour.
-    public Il2CppScheduleOne.NPCs.NPC Native { get { try { return Own != null ? (Own.gameObject != null ? Own.gameObject.GetComponent<Il2CppScheduleOne.NPCs.NPC>() : null) : (Goon?.GameObject != null ? Goon.GameObject.GetComponent<Il2CppScheduleOne.NPCs.NPC>() : null); } catch { return null; } } }
-    public bool Spawned { get { try { return (Own != null) ? (Own.gameObject != null) : (Goon != null && Goon.IsSpawned); } catch { return false; } } }
-    public bool Conscious { get { try { return (Own != null) ? Own.IsConscious : (Goon != null && Goon.IsConscious); } catch { return false; } } }
+    public Il2CppScheduleOne.NPCs.NPC Native { get { try { return Npc != null ? (Npc.gameObject != null ? Npc.gameObject.GetComponent<Il2CppScheduleOne.NPCs.NPC>() : null) : (Goon?.GameObject != null ? Goon.GameObject.GetComponent<Il2CppScheduleOne.NPCs.NPC>() : null); } catch { return null; } } }
+    public bool Spawned { get { try { return (Npc != null) ? (Npc.gameObject != null) : (Goon != null && Goon.IsSpawned); } catch { return false; } } }
+    public bool Conscious { get { try { return (Npc != null) ? Npc.IsConscious : (Goon != null && Goon.IsConscious); } catch { return false; } } }
     public bool Up => Spawned && Conscious;
-    public Vector3 Position { get { try { return Own != null ? Own.gameObject.transform.position : Goon.Position; } catch { return Vector3.zero; } } }
-    public GameObject Go { get { try { return Own != null ? Own.gameObject : (Goon != null ? Goon.GameObject : null); } catch { return null; } } }
+    public Vector3 Position { get { try { return Npc != null ? Npc.gameObject.transform.position : Goon.Position; } catch { return Vector3.zero; } } }
+    public GameObject Go { get { try { return Npc != null ? Npc.gameObject : (Goon != null ? Goon.GameObject : null); } catch { return null; } } }
     public float Health { get { try { var n = Native; return n != null && n.Health != null ? n.Health.Health : 0; } catch { return 0; } } }
     public Il2CppScheduleOne.Combat.CombatBehaviour Combat { get { try { var n = Native; return n != null && n.Behaviour != null ? n.Behaviour.CombatBehaviour : null; } catch { return null; } } }
 
@@ -51,12 +51,12 @@ internal sealed class Fighter
     public bool Fighting { get { try { var n = Combat; return n != null && n.Active; } catch { return false; } } }
 
     public Fighter(CartelGoon g) { Goon = g; }
-    public Fighter(NPC n) { Own = n; }
-    public void WarpTo(Vector3 p) { try { if (Own != null) Own.Movement.Warp(p); else Goon?.WarpTo(p); } catch { } }
+    public Fighter(NPC n) { Npc = n; }
+    public void WarpTo(Vector3 p) { try { if (Npc != null) Npc.Movement.Warp(p); else Goon?.WarpTo(p); } catch { } }
 
     public void Show(bool on) { try { if (on) FybCommon.FortifyApi.KeepDrawn(Native); Native?.SetVisible(on, FybCommon.FortifyApi.IsHost); } catch { } }
 
-    public void Revive() { try { if (Spawned && !Conscious) { if (Own != null) Own.Revive(); else Native?.Health?.Revive(); } } catch { } }
+    public void Revive() { try { if (Spawned && !Conscious) { if (Npc != null) Npc.Revive(); else Native?.Health?.Revive(); } } catch { } }
 
     // Steer, not the combat brain: these are the game's own.
     public void MoveTo(Vector3 p) { try { Native?.Movement?.SetDestination(p); } catch { } }
@@ -70,7 +70,7 @@ internal sealed class Fighter
     /// <summary>
     /// Only goons are despawned; a fighter built from an NPC is left alone.
     /// </summary>
-    public void Despawn() { if (Own != null) return; try { if (Goon != null && Goon.IsSpawned) Goon.Despawn(); } catch { } }
+    public void Despawn() { if (Npc != null) return; try { if (Goon != null && Goon.IsSpawned) Goon.Despawn(); } catch { } }
 
     public void Arm() { var c = Combat; if (c == null || string.IsNullOrEmpty(Weapon)) return; try { c.SetWeapon(Weapon); } catch { } }
 
@@ -84,7 +84,7 @@ internal sealed class Fighter
         if (Gun == null) Arm();
         // The target's GameObject is wrapped in a GoEntity because both attack calls take an
         // IEntity.
-        try { if (Own != null) Own.CombatBehaviour.SetAndAttackTarget(new GoEntity(target.gameObject)); else Goon?.Attack(new GoEntity(target.gameObject)); Engaged = true; } catch { }
+        try { if (Npc != null) Npc.CombatBehaviour.SetAndAttackTarget(new GoEntity(target.gameObject)); else Goon?.Attack(new GoEntity(target.gameObject)); Engaged = true; } catch { }
     }
 
     public void AttackNpc(Fighter other)
@@ -92,7 +92,7 @@ internal sealed class Fighter
         var go = other?.Go;
         if (go == null) return;
         if (Gun == null) Arm();
-        try { if (Own != null) Own.CombatBehaviour.SetAndAttackTarget(new GoEntity(go)); else Goon?.Attack(new GoEntity(go)); Engaged = true; } catch { }
+        try { if (Npc != null) Npc.CombatBehaviour.SetAndAttackTarget(new GoEntity(go)); else Goon?.Attack(new GoEntity(go)); Engaged = true; } catch { }
     }
 
     public void StandDown()

@@ -49,7 +49,7 @@ static class People
             try { if (com != null) com.SetVisible(true, false); } catch { }
             // Seed is slot × 1.37 plus role × 3.1, and it offsets each person's dance phase: a
             // Dancer (0) in slot 2 gets 2.74, and a Dj (3) in slot 0 gets 9.3.
-            Placed.Add(new Spot { N = n, Pos = sp.at, Yaw = sp.yaw, Seed = sp.slot * 1.37f + (int)sp.role * 3.1f });
+            Placed.Add(new Spot { Npc = n, Pos = sp.at, Yaw = sp.yaw, Seed = sp.slot * 1.37f + (int)sp.role * 3.1f });
         }
     }
     // Anyone not on the current roster is taken off the schedule, warped back to
@@ -63,7 +63,7 @@ static class People
         _nextPark = Time.unscaledTime + 1f;
         foreach (var n in All)
         {
-            if (!Alive(n) || Placed.Exists(p => p.N == n)) continue;
+            if (!Alive(n) || Placed.Exists(p => p.Npc == n)) continue;
             Il2CppScheduleOne.NPCs.NPC com = null;
             try { com = n.gameObject.GetComponent<Il2CppScheduleOne.NPCs.NPC>(); } catch { }
             try { if (n.Schedule.IsEnabled) n.Schedule.Disable(); } catch { }
@@ -80,11 +80,11 @@ static class People
     public static void HideAll()
     {
         foreach (var p in Placed)
-            if (Alive(p.N))
+            if (Alive(p.Npc))
             {
-                FortifyApi.Pin(p.N.gameObject, false);
-                try { p.N.Movement.Warp(p.N.Holding); } catch { }
-                try { p.N.gameObject.GetComponent<Il2CppScheduleOne.NPCs.NPC>()?.SetVisible(false, false); } catch { }
+                FortifyApi.Pin(p.Npc.gameObject, false);
+                try { p.Npc.Movement.Warp(p.Npc.Holding); } catch { }
+                try { p.Npc.gameObject.GetComponent<Il2CppScheduleOne.NPCs.NPC>()?.SetVisible(false, false); } catch { }
             }
         Placed.Clear();
     }
@@ -98,16 +98,16 @@ static class People
         float t = Time.time;
         foreach (var p in Placed)
         {
-            if (!Alive(p.N)) continue;
-            var tr = p.N.gameObject.transform;
+            if (!Alive(p.Npc)) continue;
+            var tr = p.Npc.gameObject.transform;
             // Checked every frame, so an agent that has been enabled again is turned off before
             // the transform is written.
-            try { var nc = p.N.gameObject.GetComponent<Il2CppScheduleOne.NPCs.NPC>(); var ag = nc != null ? nc.Movement._agent : null; if (ag != null && ag.enabled) ag.enabled = false; }
+            try { var nc = p.Npc.gameObject.GetComponent<Il2CppScheduleOne.NPCs.NPC>(); var ag = nc != null ? nc.Movement._agent : null; if (ag != null && ag.enabled) ag.enabled = false; }
             catch { }
             // Bone lookup runs once per Spot. Bones that are not found stay null, are skipped by
             // the null checks, and are never looked up again.
             if (!p.Bones) FindBones(p);
-            Role role = p.N.Role;
+            Role role = p.Npc.Role;
             // Turning about: in step with the music for the dancers and DJ,
             // otherwise a slow lean from idling around.
             float yawOff = 0f, bob = 0f;
@@ -149,7 +149,7 @@ static class People
     static void FindBones(Spot p)
     {
         p.Bones = true;
-        var go = p.N.gameObject;
+        var go = p.Npc.gameObject;
         p.Spine = Bone(go, "mixamorig:Spine1");
         p.Head = Bone(go, "mixamorig:Head");
         p.Hips = Bone(go, "mixamorig:Hips");
@@ -171,7 +171,7 @@ static class People
     }
     sealed class Spot
     {
-        public ClubNpc N;
+        public ClubNpc Npc;
         public Vector3 Pos; public float Yaw;
         public Transform Spine, Head, LArm, RArm, LFore, RFore, Hips;
         public float Seed;

@@ -57,7 +57,7 @@ namespace FybCommon
         /// </summary>
         private sealed class Set
         {
-            public Il2CppScheduleOne.Instancing.InstanceObjectData D;
+            public Il2CppScheduleOne.Instancing.InstanceObjectData Data;
             public UnityEngine.Texture2D Orig;
             public UnityEngine.Texture2D Mine;
         }
@@ -227,8 +227,8 @@ namespace FybCommon
                     {
                         foreach (var s in Sets)
                         {
-                            if (s.D == null || s.D.PositionData == null) { dirty = true; break; }
-                            if (s.Mine != null && s.D.PositionData.GetInstanceID() != s.Mine.GetInstanceID())
+                            if (s.Data == null || s.Data.PositionData == null) { dirty = true; break; }
+                            if (s.Mine != null && s.Data.PositionData.GetInstanceID() != s.Mine.GetInstanceID())
                             { dirty = true; break; }   // they painted over ours
                         }
                     }
@@ -257,9 +257,9 @@ namespace FybCommon
             // Only x and z are compared, and the test is strict. Example: clearing at x 10, z 20
             // with radius 15 and pad 2.5 gives r = 17.5; point (25, 20) has dx² = 225 < 306.25, so
             // it is cleared.
-            foreach (var (p, rr) in Live)
+            foreach (var (p, radius) in Live)
             {
-                float dx = x - p.x, dz = z - p.z, r = rr + pad;
+                float dx = x - p.x, dz = z - p.z, r = radius + pad;
                 if (dx * dx + dz * dz < r * r) return true;
             }
             return false;
@@ -347,7 +347,7 @@ namespace FybCommon
                         tex.Apply(false, false);
                         d.PositionData = tex;          // the original stays untouched
                         // Recorded so Restore can rebind Orig and destroy the copy.
-                        Sets.Add(new Set { D = d, Orig = orig, Mine = tex });
+                        Sets.Add(new Set { Data = d, Orig = orig, Mine = tex });
                         cleared += hit;
                     }
                     if (cleared > 0 || restored)
@@ -409,11 +409,11 @@ namespace FybCommon
                 {
                     // Orig is rebound only if our copy is still bound; a texture someone else
                     // bound since then is left alone. Our copy is destroyed either way.
-                    if (s.D != null && s.Orig != null && s.Mine != null &&
-                        s.D.PositionData != null &&
-                        s.D.PositionData.GetInstanceID() == s.Mine.GetInstanceID())
+                    if (s.Data != null && s.Orig != null && s.Mine != null &&
+                        s.Data.PositionData != null &&
+                        s.Data.PositionData.GetInstanceID() == s.Mine.GetInstanceID())
                     {
-                        s.D.PositionData = s.Orig;
+                        s.Data.PositionData = s.Orig;
                         any = true;
                     }
                     if (s.Mine != null) UnityEngine.Object.Destroy(s.Mine);

@@ -11,7 +11,7 @@ using Il2CppInterop.Runtime.InteropTypes.Arrays;
 
 namespace FortifyNightlife;
 // Vertex-built geometry for the shapes a box can't do: tubes and bulbs.
-static class Mesh3
+static class MeshShapes
 {
     // A tube with the given number of sides between two points.
     public static void Tube(List<Vector3> v, List<int> t, Vector3 a, Vector3 b, float r, int sides)
