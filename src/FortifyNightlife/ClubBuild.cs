@@ -8,6 +8,7 @@
  * and ClubTerrace, ClubFog and ClubMusic are detached in Clear before the root is destroyed.
  */
 using System.Collections.Generic;
+using FybCommon;
 using UnityEngine;
 
 namespace FortifyNightlife
@@ -74,28 +75,28 @@ namespace FortifyNightlife
             rootGo.transform.SetPositionAndRotation(pos, Quaternion.Euler(0f, yaw, 0f));
             Root = rootGo.transform;
             var t = Root;
-            var outside = FybCommon.FortifyApi.Mat("club_outside", new Color(0.05f, 0.045f, 0.06f), 0.1f, 0.35f);
+            var outside = FortifyApi.Mat("club_outside", new Color(0.05f, 0.045f, 0.06f), 0.1f, 0.35f);
             // Ground height at a local (x, z), measured from the floor: negative means the ground
             // lies below the floor. Only yaw is applied to the root, so subtracting the root's y
             // is enough.
             float LocalGround(float x, float z) => ground(t.TransformPoint(new Vector3(x, 0f, z))) - t.position.y;
-            void Wall(Vector3 co, Vector3 ey) => FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, co, ey, outside, null, true, null);
-            var inside = FybCommon.FortifyApi.Mat("club_inside", new Color(0.035f, 0.03f, 0.045f), 0.05f, 0.25f);
-            var floor = FybCommon.FortifyApi.Mat("club_floor", new Color(0.03f, 0.03f, 0.035f), 0.2f, 0.85f);
-            var trim = FybCommon.FortifyApi.Mat("club_trim", new Color(0.12f, 0.1f, 0.14f), 0.6f, 0.6f);
-            var gold = FybCommon.FortifyApi.Mat("club_gold", new Color(0.85f, 0.65f, 0.25f), 0.9f, 0.7f);
-            var velvet = FybCommon.FortifyApi.Mat("club_velvet", new Color(0.28f, 0.04f, 0.18f), 0f, 0.2f);
-            var carpet = FybCommon.FortifyApi.Mat("club_carpet", new Color(0.5f, 0.03f, 0.04f), 0f, 0.15f);
+            void Wall(Vector3 co, Vector3 ey) => FortifyApi.Part(t, PrimitiveType.Cube, co, ey, outside, collide: true);
+            var inside = FortifyApi.Mat("club_inside", new Color(0.035f, 0.03f, 0.045f), 0.05f, 0.25f);
+            var floor = FortifyApi.Mat("club_floor", new Color(0.03f, 0.03f, 0.035f), 0.2f, 0.85f);
+            var trim = FortifyApi.Mat("club_trim", new Color(0.12f, 0.1f, 0.14f), 0.6f, 0.6f);
+            var gold = FortifyApi.Mat("club_gold", new Color(0.85f, 0.65f, 0.25f), 0.9f, 0.7f);
+            var velvet = FortifyApi.Mat("club_velvet", new Color(0.28f, 0.04f, 0.18f), 0f, 0.2f);
+            var carpet = FortifyApi.Mat("club_carpet", new Color(0.5f, 0.03f, 0.04f), 0f, 0.15f);
 
             // ---- foundation down the slope, floor, shell and roof ----
             float depth = Mathf.Max(0.6f, -groundLow + 0.6f);
             // Reaches 0.6 below the lowest ground: with groundLow -2 the depth is 2.6, the centre
             // sits at -1.4 and the block spans -0.1 to -2.7; on flat ground the 0.6 minimum still
             // applies.
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, (0f - depth) * 0.5f - 0.1f, 0f), new Vector3(24.4f, depth, 18.4f), trim, null, true, "Foundation");
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, -depth * 0.5f - 0.1f, 0f), new Vector3(24.4f, depth, 18.4f), trim, collide: true, name: "Foundation");
             // Floor top sits at y 0, the height that every spot and step height below is measured
             // from.
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, -0.05f, 0f), new Vector3(24f, 0.1f, 18f), floor, null, true, "Floor");
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, -0.05f, 0f), new Vector3(24f, 0.1f, 18f), floor, collide: true, name: "Floor");
             Wall(new Vector3(0f, 3f, -HalfZ), new Vector3(24f, 6f, 0.3f));
             Wall(new Vector3(-HalfX, 3f, 0f), new Vector3(0.3f, 6f, 18f));
             Wall(new Vector3(HalfX, 3f, 0f), new Vector3(0.3f, 6f, 18f));
@@ -107,14 +108,14 @@ namespace FortifyNightlife
             Wall(new Vector3(0f, 4.5f, HalfZ), new Vector3(3f, 3f, 0.3f));   // over the door
             // Roof top at 6.2; the thin slab after it sits just under the roof at 5.98 so the
             // ceiling seen from inside uses the inside material.
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 6.1f, 0f), new Vector3(24.3f, 0.2f, 18.3f), outside, null, true, "Roof");
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 5.98f, 0f), new Vector3(23.6f, 0.02f, 17.6f), inside, null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 6.1f, 0f), new Vector3(24.3f, 0.2f, 18.3f), outside, collide: true, name: "Roof");
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 5.98f, 0f), new Vector3(23.6f, 0.02f, 17.6f), inside);
             // s picks opposite sides, giving front and back rails along z and side rails along x;
             // only the +x side rail is given a name.
             foreach (var s in new[] { -1, 1 })                              // parapet
             {
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 6.5f, s * HalfZ), new Vector3(24.3f, 0.6f, 0.2f), trim, null, false, null);
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(s * HalfX, 6.5f, 0f), new Vector3(0.2f, 0.6f, 18.3f), trim, null, false, s > 0 ? "ParapetEast" : null);
+                FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 6.5f, s * HalfZ), new Vector3(24.3f, 0.6f, 0.2f), trim);
+                FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(s * HalfX, 6.5f, 0f), new Vector3(0.2f, 0.6f, 18.3f), trim, name: s > 0 ? "ParapetEast" : null);
             }
 
             // ---- porch, rope posts and the steps down to the ground ----
@@ -125,8 +126,8 @@ namespace FortifyNightlife
             // Extends 0.4 below that low point, e.g. low -1 gives a height of 1.4, with 0.3 as the
             // minimum; the block spans z 9.0 to 10.8, so its front face lies on porchEdge.
             float porchH = Mathf.Max(0.3f, -low + 0.4f);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, -porchH * 0.5f, 9.9f), new Vector3(5.2f, porchH, 1.8f), trim, null, true, "Porch");
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 0.012f, 10f), new Vector3(1.8f, 0.024f, 1.6f), carpet, null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, -porchH * 0.5f, 9.9f), new Vector3(5.2f, porchH, 1.8f), trim, collide: true, name: "Porch");
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 0.012f, 10f), new Vector3(1.8f, 0.024f, 1.6f), carpet);
             // Two rope posts each side at z 9.45 and 10.45; the rope is a cylinder tipped 90
             // degrees onto z, and a scale of 0.5 on the 2 unit primitive makes it 1 long, reaching
             // from post to post.
@@ -135,10 +136,10 @@ namespace FortifyNightlife
                 for (int i = 0; i < 2; i++)
                 {
                     float z = 9.45f + i * 1f;
-                    FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.25f, 0.5f, z), new Vector3(0.07f, 0.5f, 0.07f), gold, null, false, null);
-                    FybCommon.FortifyApi.Part(t, PrimitiveType.Sphere, new Vector3(s * 1.25f, 1.02f, z), Vector3.one * 0.12f, gold, null, false, null);
+                    FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.25f, 0.5f, z), new Vector3(0.07f, 0.5f, 0.07f), gold);
+                    FortifyApi.Part(t, PrimitiveType.Sphere, new Vector3(s * 1.25f, 1.02f, z), Vector3.one * 0.12f, gold);
                 }
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.25f, 0.86f, 9.95f), new Vector3(0.035f, 0.5f, 0.035f), velvet, new Vector3(90f, 0f, 0f), false, null);   // the rope
+                FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.25f, 0.86f, 9.95f), new Vector3(0.035f, 0.5f, 0.035f), velvet, new Vector3(90f, 0f, 0f));   // the rope
             }
             // How far the ground lies below the floor 0.6 past the porch edge; zero or negative
             // when it is level with or above the floor.
@@ -169,8 +170,8 @@ namespace FortifyNightlife
                     // ground rises above the tread.
                     float under = Mathf.Min(Mathf.Min(LocalGround(-1.4f, z), LocalGround(1.4f, z)), LocalGround(0f, z)) - 0.4f;
                     float h = Mathf.Max(0.1f, top - under);
-                    FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, top - h * 0.5f, z), new Vector3(2.8f, h, 0.31f), trim, null, true, "Step");
-                    FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, top + 0.012f, z), new Vector3(1.8f, 0.024f, 0.31f), carpet, null, false, null);
+                    FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, top - h * 0.5f, z), new Vector3(2.8f, h, 0.31f), trim, collide: true, name: "Step");
+                    FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, top + 0.012f, z), new Vector3(1.8f, 0.024f, 0.31f), carpet);
                 }
                 // For 6 steps this is 10.8 + 1.8 = 12.6, with the foot 0.6 beyond it at the ground
                 // height.
@@ -187,9 +188,9 @@ namespace FortifyNightlife
                     float pitch = Mathf.Atan2(drop, run) * Mathf.Rad2Deg;
                     foreach (var s in new[] { -1, 1 })
                     {
-                        FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.9f - drop * 0.5f, porchEdge + run * 0.5f), new Vector3(0.05f, len * 0.5f, 0.05f), gold, new Vector3(90f + pitch, 0f, 0f), false, null);
-                        FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.45f, porchEdge + 0.05f), new Vector3(0.05f, 0.45f, 0.05f), gold, null, false, null);
-                        FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.45f - drop, StairsEnd - 0.1f), new Vector3(0.05f, 0.45f, 0.05f), gold, null, false, null);
+                        FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.9f - drop * 0.5f, porchEdge + run * 0.5f), new Vector3(0.05f, len * 0.5f, 0.05f), gold, new Vector3(90f + pitch, 0f, 0f));
+                        FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.45f, porchEdge + 0.05f), new Vector3(0.05f, 0.45f, 0.05f), gold);
+                        FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.5f, 0.45f - drop, StairsEnd - 0.1f), new Vector3(0.05f, 0.45f, 0.05f), gold);
                     }
                 }
             }
@@ -233,8 +234,8 @@ namespace FortifyNightlife
                     float h = Mathf.Max(0.1f, top - under);
                     // Treads are 0.01 wider than their spacing so neighbouring blocks overlap with
                     // no gap between them.
-                    FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(x, top - h * 0.5f, midZ), new Vector3(tread + 0.01f, h, width), trim, null, true, "Step");
-                    FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(x, top + 0.012f, midZ + 0.1f), new Vector3(tread + 0.01f, 0.024f, 1f), carpet, null, false, null);
+                    FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(x, top - h * 0.5f, midZ), new Vector3(tread + 0.01f, h, width), trim, collide: true, name: "Step");
+                    FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(x, top + 0.012f, midZ + 0.1f), new Vector3(tread + 0.01f, 0.024f, 1f), carpet);
                 }
                 float flight = steps * tread;
                 float len = Mathf.Sqrt(drop * drop + flight * flight);
@@ -243,9 +244,9 @@ namespace FortifyNightlife
                 // of the flight; the rail lies along x, tilted about z by dir times (90 minus the
                 // pitch) so it follows the slope on either side.
                 float railTop = dir * 5.2f * 0.5f, railEnd = dir * (2.6f + flight);
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3((railTop + railEnd) * 0.5f, 0.9f - drop * 0.5f, porchEdge - 0.06f), new Vector3(0.05f, len * 0.5f, 0.05f), gold, new Vector3(0f, 0f, dir * (90f - pitch)), false, null);
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(railTop + dir * 0.05f, 0.45f, porchEdge - 0.06f), new Vector3(0.05f, 0.45f, 0.05f), gold, null, false, null);
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(railEnd - dir * 0.1f, 0.45f - drop, porchEdge - 0.06f), new Vector3(0.05f, 0.45f, 0.05f), gold, null, false, null);
+                FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3((railTop + railEnd) * 0.5f, 0.9f - drop * 0.5f, porchEdge - 0.06f), new Vector3(0.05f, len * 0.5f, 0.05f), gold, new Vector3(0f, 0f, dir * (90f - pitch)));
+                FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(railTop + dir * 0.05f, 0.45f, porchEdge - 0.06f), new Vector3(0.05f, 0.45f, 0.05f), gold);
+                FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(railEnd - dir * 0.1f, 0.45f - drop, porchEdge - 0.06f), new Vector3(0.05f, 0.45f, 0.05f), gold);
                 // The flight runs sideways, so the way out reaches the ground at the porch edge in
                 // z; the foot is 0.7 past the end of the flight, at the strip's middle.
                 StairsEnd = porchEdge;
@@ -255,12 +256,12 @@ namespace FortifyNightlife
             _foot = footAt;
 
             // ---- canopy, neon sign and its light ----
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 3.1f, 10f), new Vector3(4.2f, 0.15f, 2f), trim, null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 3.1f, 10f), new Vector3(4.2f, 0.15f, 2f), trim);
             // Glowing edge along the front of the canopy, with two gold posts holding up its outer
             // corners.
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 3.03f, porchEdge + 0.18f), new Vector3(4.2f, 0.04f, 0.04f), FybCommon.FortifyApi.Glow("club_canopy_edge", new Color(0.3f, 0.9f, 1f)), null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 3.03f, porchEdge + 0.18f), new Vector3(4.2f, 0.04f, 0.04f), FortifyApi.Glow("club_canopy_edge", new Color(0.3f, 0.9f, 1f)));
             foreach (var s in new[] { -1, 1 })
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.95f, 1.55f, porchEdge - 0.12f), new Vector3(0.06f, 1.55f, 0.06f), gold, null, false, null);
+                FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 1.95f, 1.55f, porchEdge - 0.12f), new Vector3(0.06f, 1.55f, 0.06f), gold);
             // Letters 1.25 tall on a board just outside the front wall face, above the door.
             Neon(t, "AFTERGLOW", new Vector3(0f, 4.35f, 9.2f), 1.25f);
             var signGo = new GameObject("SignLight");
@@ -275,7 +276,7 @@ namespace FortifyNightlife
             _mpb = new MaterialPropertyBlock();
 
             // ---- dance floor: 8x8 lit tiles ----
-            var tile = FybCommon.FortifyApi.Emissive("club_tile", new Color(0.1f, 0.1f, 0.12f), new Color(0.6f, 0.2f, 0.8f), 0.8f);
+            var tile = FortifyApi.Emissive("club_tile", new Color(0.1f, 0.1f, 0.12f), new Color(0.6f, 0.2f, 0.8f), 0.8f);
             // Tiles and TileXY are parallel lists: entry i in each refers to the same tile, which
             // Animate relies on.
             Tiles.Clear();
@@ -287,45 +288,45 @@ namespace FortifyNightlife
                     // One metre pitch, x from -3.5 to 3.5 and z from -4.5 to 2.5, so the grid is
                     // centred on (0, -1) under the mirror ball; with x in the outer loop, tile
                     // index = x * 8 + z.
-                    var go = FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-3.5f + x, 0.012f, -4.5f + z), new Vector3(0.94f, 0.024f, 0.94f), tile, null, false, null);
+                    var go = FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-3.5f + x, 0.012f, -4.5f + z), new Vector3(0.94f, 0.024f, 0.94f), tile);
                     Tiles.Add(go.GetComponent<Renderer>());
                     TileXY.Add(new Vector2Int(x, z));
                 }
             }
             // A dark border plate just under the tiles, so the gaps between them read as dark.
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 0.006f, -1f), new Vector3(8.2f, 0.012f, 8.2f), trim, null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 0.006f, -1f), new Vector3(8.2f, 0.012f, 8.2f), trim);
 
             // ---- DJ riser, desk, decks and speaker stacks ----
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 0.3f, -7.4f), new Vector3(6.5f, 0.6f, 3f), trim, null, true, "DjRiser");
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 1.1f, -6.6f), new Vector3(2.8f, 1f, 0.7f), inside, null, true, "DjDesk");
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 1.1f, -6.24f), new Vector3(2.7f, 0.85f, 0.02f), FybCommon.FortifyApi.Glow("club_desk_glow", new Color(0.2f, 0.9f, 1f)), null, false, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 1.62f, -6.6f), new Vector3(2.9f, 0.05f, 0.8f), trim, null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 0.3f, -7.4f), new Vector3(6.5f, 0.6f, 3f), trim, collide: true, name: "DjRiser");
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 1.1f, -6.6f), new Vector3(2.8f, 1f, 0.7f), inside, collide: true, name: "DjDesk");
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 1.1f, -6.24f), new Vector3(2.7f, 0.85f, 0.02f), FortifyApi.Glow("club_desk_glow", new Color(0.2f, 0.9f, 1f)));
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 1.62f, -6.6f), new Vector3(2.9f, 0.05f, 0.8f), trim);
             // Deck transforms are kept for Animate to spin; each label is parented to its deck so
             // it turns with the platter.
-            DeckA = FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-0.85f, 1.67f, -6.6f), new Vector3(0.5f, 0.02f, 0.5f), FybCommon.FortifyApi.Mat("club_vinyl", new Color(0.02f, 0.02f, 0.02f), 0.3f, 0.9f), null, false, null).transform;
-            DeckB = FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(0.85f, 1.67f, -6.6f), new Vector3(0.5f, 0.02f, 0.5f), FybCommon.FortifyApi.Mat("club_vinyl", new Color(0.02f, 0.02f, 0.02f), 0.3f, 0.9f), null, false, null).transform;
-            FybCommon.FortifyApi.Part(DeckA, PrimitiveType.Cube, new Vector3(0.3f, 0.6f, 0f), new Vector3(0.25f, 1f, 0.06f), FybCommon.FortifyApi.Glow("club_label_a", new Color(1f, 0.3f, 0.6f)), null, false, null);
-            FybCommon.FortifyApi.Part(DeckB, PrimitiveType.Cube, new Vector3(0.3f, 0.6f, 0f), new Vector3(0.25f, 1f, 0.06f), FybCommon.FortifyApi.Glow("club_label_b", new Color(0.3f, 1f, 0.7f)), null, false, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 1.68f, -6.6f), new Vector3(0.5f, 0.05f, 0.5f), trim, null, false, null);
+            DeckA = FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-0.85f, 1.67f, -6.6f), new Vector3(0.5f, 0.02f, 0.5f), FortifyApi.Mat("club_vinyl", new Color(0.02f, 0.02f, 0.02f), 0.3f, 0.9f)).transform;
+            DeckB = FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(0.85f, 1.67f, -6.6f), new Vector3(0.5f, 0.02f, 0.5f), FortifyApi.Mat("club_vinyl", new Color(0.02f, 0.02f, 0.02f), 0.3f, 0.9f)).transform;
+            FortifyApi.Part(DeckA, PrimitiveType.Cube, new Vector3(0.3f, 0.6f, 0f), new Vector3(0.25f, 1f, 0.06f), FortifyApi.Glow("club_label_a", new Color(1f, 0.3f, 0.6f)));
+            FortifyApi.Part(DeckB, PrimitiveType.Cube, new Vector3(0.3f, 0.6f, 0f), new Vector3(0.25f, 1f, 0.06f), FortifyApi.Glow("club_label_b", new Color(0.3f, 1f, 0.7f)));
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(0f, 1.68f, -6.6f), new Vector3(0.5f, 0.05f, 0.5f), trim);
             foreach (var s in new[] { -1, 1 })
             {
                 // Each speaker stack gets three cones at heights 0.6, 1.6 and 2.6 on its front
                 // face at z -6.99, tipped 90 degrees to face the room.
-                var speaker = FybCommon.FortifyApi.Mat("club_speaker", new Color(0.04f, 0.04f, 0.045f), 0.2f, 0.4f);
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(s * 4.6f, 1.6f, -7.6f), new Vector3(1.4f, 3.2f, 1.2f), speaker, null, true, null);
+                var speaker = FortifyApi.Mat("club_speaker", new Color(0.04f, 0.04f, 0.045f), 0.2f, 0.4f);
+                FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(s * 4.6f, 1.6f, -7.6f), new Vector3(1.4f, 3.2f, 1.2f), speaker, collide: true);
                 for (int i = 0; i < 3; i++)
-                    FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 4.6f, 0.6f + i * 1f, -6.99f), new Vector3(0.75f, 0.02f, 0.75f), trim, new Vector3(90f, 0f, 0f), false, null);
+                    FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(s * 4.6f, 0.6f + i * 1f, -6.99f), new Vector3(0.75f, 0.02f, 0.75f), trim, new Vector3(90f, 0f, 0f));
             }
             // Both stand on the riser top, behind the desk; the NPC spot is 0.05 further back.
             DjSpot = new Vector3(0f, 0.6f, -7.2f);
             DjNpcSpot = new Vector3(0f, 0.6f, -7.25f);
 
             // ---- bar: counter, top, strip, back shelves with bottles, stools ----
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-9.9f, 0.55f, 0f), new Vector3(0.8f, 1.1f, 10f), inside, null, true, "BarCounter");
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-9.9f, 1.12f, 0f), new Vector3(1f, 0.05f, 10.2f), FybCommon.FortifyApi.Mat("club_bartop", new Color(0.08f, 0.06f, 0.05f), 0.4f, 0.9f), null, false, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-9.48f, 0.2f, 0f), new Vector3(0.02f, 0.06f, 9.9f), FybCommon.FortifyApi.Glow("club_bar_strip", new Color(1f, 0.25f, 0.6f)), null, false, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-11.7f, 1.6f, 0f), new Vector3(0.35f, 0.04f, 8f), trim, null, false, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-11.7f, 2.2f, 0f), new Vector3(0.35f, 0.04f, 8f), trim, null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-9.9f, 0.55f, 0f), new Vector3(0.8f, 1.1f, 10f), inside, collide: true, name: "BarCounter");
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-9.9f, 1.12f, 0f), new Vector3(1f, 0.05f, 10.2f), FortifyApi.Mat("club_bartop", new Color(0.08f, 0.06f, 0.05f), 0.4f, 0.9f));
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-9.48f, 0.2f, 0f), new Vector3(0.02f, 0.06f, 9.9f), FortifyApi.Glow("club_bar_strip", new Color(1f, 0.25f, 0.6f)));
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-11.7f, 1.6f, 0f), new Vector3(0.35f, 0.04f, 8f), trim);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-11.7f, 2.2f, 0f), new Vector3(0.35f, 0.04f, 8f), trim);
             var bottleColours = new[] { new Color(0.2f, 0.8f, 0.3f), new Color(0.9f, 0.6f, 0.1f), new Color(0.3f, 0.5f, 1f), new Color(0.9f, 0.2f, 0.3f), new Color(0.8f, 0.8f, 0.9f) };
             // 28 bottles in two rows of 14, spaced 0.56 from z -3.8: indices 0 to 13 stand on the
             // lower shelf (1.6) and 14 to 27 on the upper (2.2). Colour cycles with i % 5, and the
@@ -334,14 +335,14 @@ namespace FortifyNightlife
             {
                 float z = -3.8f + i % 14 * 0.56f;
                 float y = i < 14 ? 1.78f : 2.38f;
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-11.68f, y, z), new Vector3(0.09f, 0.16f, 0.09f), FybCommon.FortifyApi.Glow("club_bottle_" + (i % 5).ToString(), bottleColours[i % 5] * 0.8f), null, false, null);
+                FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-11.68f, y, z), new Vector3(0.09f, 0.16f, 0.09f), FortifyApi.Glow("club_bottle_" + i % 5, bottleColours[i % 5] * 0.8f));
             }
             // Six stools in front of the counter, at z -3.75 to 3.75 in steps of 1.5.
             for (int i = 0; i < 6; i++)
             {
                 float z = -3.75f + i * 1.5f;
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-8.95f, 0.38f, z), new Vector3(0.06f, 0.38f, 0.06f), gold, null, false, null);
-                FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-8.95f, 0.78f, z), new Vector3(0.42f, 0.05f, 0.42f), velvet, null, false, null);
+                FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-8.95f, 0.38f, z), new Vector3(0.06f, 0.38f, 0.06f), gold);
+                FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-8.95f, 0.78f, z), new Vector3(0.42f, 0.05f, 0.42f), velvet);
             }
             // BarSpot is on the customers' side of the counter and BartenderSpot behind it, both
             // at floor height.
@@ -355,20 +356,20 @@ namespace FortifyNightlife
             barLight.color = new Color(1f, 0.6f, 0.35f); barLight.shadows = LightShadows.None;
 
             // ---- VIP corner ----
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(9.3f, 0.2f, -6.2f), new Vector3(4.8f, 0.4f, 5.2f), trim, null, true, "VipRiser");
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(11.2f, 0.75f, -6.2f), new Vector3(0.8f, 0.7f, 4.6f), velvet, null, true, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(9.3f, 0.75f, -8.4f), new Vector3(4f, 0.7f, 0.8f), velvet, null, true, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(9.2f, 0.6f, -6f), new Vector3(1.4f, 0.4f, 1.4f), FybCommon.FortifyApi.Mat("club_glass_table", new Color(0.2f, 0.25f, 0.3f), 0.3f, 0.95f), null, false, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(9.2f, 0.88f, -6f), new Vector3(0.12f, 0.12f, 0.12f), FybCommon.FortifyApi.Glow("club_ice_bucket", new Color(0.9f, 0.85f, 0.6f)), null, false, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(9.3f, 3f, -8.83f), new Vector3(4.6f, 0.06f, 0.04f), FybCommon.FortifyApi.Glow("club_vip_strip", new Color(0.95f, 0.75f, 0.2f)), null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(9.3f, 0.2f, -6.2f), new Vector3(4.8f, 0.4f, 5.2f), trim, collide: true, name: "VipRiser");
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(11.2f, 0.75f, -6.2f), new Vector3(0.8f, 0.7f, 4.6f), velvet, collide: true);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(9.3f, 0.75f, -8.4f), new Vector3(4f, 0.7f, 0.8f), velvet, collide: true);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(9.2f, 0.6f, -6f), new Vector3(1.4f, 0.4f, 1.4f), FortifyApi.Mat("club_glass_table", new Color(0.2f, 0.25f, 0.3f), 0.3f, 0.95f));
+            FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(9.2f, 0.88f, -6f), new Vector3(0.12f, 0.12f, 0.12f), FortifyApi.Glow("club_ice_bucket", new Color(0.9f, 0.85f, 0.6f)));
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(9.3f, 3f, -8.83f), new Vector3(4.6f, 0.06f, 0.04f), FortifyApi.Glow("club_vip_strip", new Color(0.95f, 0.75f, 0.2f)));
 
             // ---- safe behind the bar, with its dial, keypad and spot ----
-            var safe = FybCommon.FortifyApi.Mat("club_safe", new Color(0.15f, 0.16f, 0.17f), 0.8f, 0.5f);
+            var safe = FortifyApi.Mat("club_safe", new Color(0.15f, 0.16f, 0.17f), 0.8f, 0.5f);
             // The safe spans z -8.35 to -7.45, so the dial and keypad sit on its front face; the
             // spot above it is pitched 80 degrees down onto it.
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-10.9f, 0.6f, -7.9f), new Vector3(1f, 1.2f, 0.9f), safe, null, true, "Safe");
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-10.9f, 0.7f, -7.43f), new Vector3(0.26f, 0.02f, 0.26f), gold, new Vector3(90f, 0f, 0f), false, null);
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-10.62f, 0.95f, -7.44f), new Vector3(0.22f, 0.3f, 0.02f), FybCommon.FortifyApi.Glow("club_keypad", new Color(0.2f, 1f, 0.45f)), null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-10.9f, 0.6f, -7.9f), new Vector3(1f, 1.2f, 0.9f), safe, collide: true, name: "Safe");
+            FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(-10.9f, 0.7f, -7.43f), new Vector3(0.26f, 0.02f, 0.26f), gold, new Vector3(90f, 0f, 0f));
+            FortifyApi.Part(t, PrimitiveType.Cube, new Vector3(-10.62f, 0.95f, -7.44f), new Vector3(0.22f, 0.3f, 0.02f), FortifyApi.Glow("club_keypad", new Color(0.2f, 1f, 0.45f)));
             var safeGo = new GameObject("SafeLight");
             safeGo.transform.SetParent(t, false);
             safeGo.transform.localPosition = new Vector3(-10.9f, 2.4f, -6.6f);
@@ -380,9 +381,9 @@ namespace FortifyNightlife
             SafeSpot = new Vector3(-10.9f, 0f, -6.9f);
 
             // ---- mirror ball, movers, strobes, wall strips ----
-            FybCommon.FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(0f, 5.6f, -1f), new Vector3(0.02f, 0.4f, 0.02f), trim, null, false, null);
+            FortifyApi.Part(t, PrimitiveType.Cylinder, new Vector3(0f, 5.6f, -1f), new Vector3(0.02f, 0.4f, 0.02f), trim);
             // Hung over the dance floor centre at (0, 5, -1); Animate turns it about y.
-            Ball = FybCommon.FortifyApi.Part(t, PrimitiveType.Sphere, new Vector3(0f, 5f, -1f), Vector3.one * 0.9f, FybCommon.FortifyApi.Mat("club_mirror", new Color(0.85f, 0.85f, 0.9f), 1f, 0.98f), null, false, null).transform;
+            Ball = FortifyApi.Part(t, PrimitiveType.Sphere, new Vector3(0f, 5f, -1f), Vector3.one * 0.9f, FortifyApi.Mat("club_mirror", new Color(0.85f, 0.85f, 0.9f), 1f, 0.98f)).transform;
             Movers.Clear();
             Strobes.Clear();
             Strips.Clear();
@@ -391,10 +392,10 @@ namespace FortifyNightlife
             // a small housing cube, and Animate aims its spot at the floor.
             for (int i = 0; i < 4; i++)
             {
-                var go = new GameObject("Mover" + i.ToString());
+                var go = new GameObject("Mover" + i);
                 go.transform.SetParent(t, false);
                 go.transform.localPosition = new Vector3(i < 2 ? -5f : 5f, 5.6f, i % 2 == 0 ? -4f : 2f);
-                FybCommon.FortifyApi.Part(go.transform, PrimitiveType.Cube, Vector3.zero, new Vector3(0.35f, 0.35f, 0.35f), trim, null, false, null);
+                FortifyApi.Part(go.transform, PrimitiveType.Cube, Vector3.zero, new Vector3(0.35f, 0.35f, 0.35f), trim);
                 var l = go.AddComponent<Light>();
                 l.type = LightType.Spot; l.spotAngle = 26f; l.range = 14f; l.intensity = 3.5f;
                 l.color = moverColours[i]; l.shadows = LightShadows.None;
@@ -411,11 +412,11 @@ namespace FortifyNightlife
                 l.color = Color.white; l.shadows = LightShadows.None;
                 Strobes.Add(l);
             }
-            var strip = FybCommon.FortifyApi.Emissive("club_strip", new Color(0.1f, 0.05f, 0.1f), new Color(1f, 0.2f, 0.7f), 0.5f);
+            var strip = FortifyApi.Emissive("club_strip", new Color(0.1f, 0.05f, 0.1f), new Color(1f, 0.2f, 0.7f), 0.5f);
             // Strips along the back wall and both side walls at 3.4, just inside each wall face;
             // their renderers are kept for Animate to colour.
             foreach (var (at, size) in new[] { (new Vector3(0f, 3.4f, -8.82f), new Vector3(23.4f, 0.06f, 0.03f)), (new Vector3(11.82f, 3.4f, 0f), new Vector3(0.03f, 0.06f, 17.4f)), (new Vector3(-11.82f, 3.4f, 0f), new Vector3(0.03f, 0.06f, 17.4f)) })
-                Strips.Add(FybCommon.FortifyApi.Part(t, PrimitiveType.Cube, at, size, strip, null, false, null).GetComponent<Renderer>());
+                Strips.Add(FortifyApi.Part(t, PrimitiveType.Cube, at, size, strip).GetComponent<Renderer>());
 
             // ---- room lights ----
             var ambientGo = new GameObject("Ambient");
@@ -498,7 +499,7 @@ namespace FortifyNightlife
             if (DeckA != null && ClubMusic.Playing)
             {
                 DeckA.localRotation = Quaternion.Euler(0f, time * 200f, 0f);
-                DeckB.localRotation = Quaternion.Euler(0f, (0f - time) * 200f, 0f);
+                DeckB.localRotation = Quaternion.Euler(0f, -time * 200f, 0f);
             }
             // The hum swings between 1.6 and 2.4; for the first 0.12 s of every 7 s the intensity
             // drops by a further 1.6.
@@ -604,9 +605,9 @@ namespace FortifyNightlife
             float width = text.Length * glyphW + (text.Length - 1) * gap;
             // The material name is built from the tube colour's 0 to 255 channel values, so each
             // colour gets its own name.
-            var tube = FybCommon.FortifyApi.Emissive($"club_neon_{(int)(colour.r * 255f)}_{(int)(colour.g * 255f)}_{(int)(colour.b * 255f)}", colour, glow, 0.6f);
-            var back = FybCommon.FortifyApi.Mat("club_neon_back", new Color(0.02f, 0.02f, 0.025f), 0.3f, 0.5f);
-            FybCommon.FortifyApi.Part(parent, PrimitiveType.Cube, centre + new Vector3(0f, height * 0.5f, -0.05f), new Vector3(width + 0.8f, height + 0.7f, 0.06f), back, null, false, null);
+            var tube = FortifyApi.Emissive($"club_neon_{(int)(colour.r * 255f)}_{(int)(colour.g * 255f)}_{(int)(colour.b * 255f)}", colour, glow, 0.6f);
+            var back = FortifyApi.Mat("club_neon_back", new Color(0.02f, 0.02f, 0.025f), 0.3f, 0.5f);
+            FortifyApi.Part(parent, PrimitiveType.Cube, centre + new Vector3(0f, height * 0.5f, -0.05f), new Vector3(width + 0.8f, height + 0.7f, 0.06f), back);
             // Glyphs are laid out from -width / 2, then mirrored in x, so for AFTERGLOW the first
             // letter starts at x +4.475 from the centre.
             float left = -width * 0.5f;
@@ -625,7 +626,7 @@ namespace FortifyNightlife
                     // The 0.07 capsule has a radius of 0.035, so the extra 0.035 on the half
                     // length carries each end cap one radius past the point and joins neighbouring
                     // strokes at the corners.
-                    var seg = FybCommon.FortifyApi.Part(parent, PrimitiveType.Capsule, (a + b) * 0.5f, new Vector3(0.07f, Vector3.Distance(a, b) * 0.5f + 0.035f, 0.07f), tube, null, false, null);
+                    var seg = FortifyApi.Part(parent, PrimitiveType.Capsule, (a + b) * 0.5f, new Vector3(0.07f, Vector3.Distance(a, b) * 0.5f + 0.035f, 0.07f), tube);
                     // Turns the capsule's long axis, local up, onto the stroke's direction within
                     // the parent's space.
                     seg.transform.localRotation = Quaternion.FromToRotation(Vector3.up, (b - a).normalized);

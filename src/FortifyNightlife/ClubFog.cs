@@ -25,8 +25,8 @@ internal static class ClubFog
         _fog.renderQueue = 3000;
         foreach (float s in new[] { -1f, 1f })
         {
-            Parts.Add(FortifyApi.Part(club, PrimitiveType.Cube, new Vector3(s * 4.6f, 0.2f, -6.5f), new Vector3(0.6f, 0.4f, 0.9f), body, null, true, "FogMachine"));
-            var cloud = FortifyApi.Part(club, PrimitiveType.Sphere, new Vector3(s * 3f, 0.8f, -3.5f), Vector3.one, _fog, null, false, "Fog");
+            Parts.Add(FortifyApi.Part(club, PrimitiveType.Cube, new Vector3(s * 4.6f, 0.2f, -6.5f), new Vector3(0.6f, 0.4f, 0.9f), body, collide: true, name: "FogMachine"));
+            var cloud = FortifyApi.Part(club, PrimitiveType.Sphere, new Vector3(s * 3f, 0.8f, -3.5f), Vector3.one, _fog, name: "Fog");
             cloud.SetActive(false);
             Parts.Add(cloud);
             Clouds.Add(cloud);

@@ -54,7 +54,7 @@ internal sealed class Fighter
     public Fighter(NPC n) { Npc = n; }
     public void WarpTo(Vector3 p) { try { if (Npc != null) Npc.Movement.Warp(p); else Goon?.WarpTo(p); } catch { } }
 
-    public void Show(bool on) { try { if (on) FybCommon.FortifyApi.KeepDrawn(Native); Native?.SetVisible(on, FybCommon.FortifyApi.IsHost); } catch { } }
+    public void Show(bool on) { try { if (on) FortifyApi.KeepDrawn(Native); Native?.SetVisible(on, FortifyApi.IsHost); } catch { } }
 
     public void Revive() { try { if (Spawned && !Conscious) { if (Npc != null) Npc.Revive(); else Native?.Health?.Revive(); } } catch { } }
 
