@@ -121,7 +121,7 @@ namespace FortifyNightlife
         /// <summary>
         /// Throttle for retrying the sale sign, every 2 seconds.
         /// </summary>
-        static float _next;
+        static float _nextSign;
         /// <summary>
         /// Last seen opening state, so the opening and closing steps each run once per edge.
         /// </summary>
@@ -348,8 +348,7 @@ namespace FortifyNightlife
             // The floor sits at the site's raised high point, and drop is negative: how far the
             // skirt must reach down. For example, low 4.0 with floor 5.9 gives -1.9. Ground is
             // handed to the builder so it can sample the surface itself.
-            var (high, low) = Site();
-            float floor = high;                    // the club sits on its HIGHEST ground...
+            var (floor, low) = Site();             // the club sits on its HIGHEST ground...
             float drop = low - floor;              // ...and the skirt drops to the LOWEST
             ClubBuild.Build(new Vector3(LotCentre.x, floor, LotCentre.z), LotYaw, drop,
                             p => Ground(p));
@@ -434,9 +433,9 @@ namespace FortifyNightlife
                     FortifyApi.RemoveBuildArea("nightlife_club");
                     _built = false;
                 }
-                if (_forSale == null && Time.unscaledTime >= _next)
+                if (_forSale == null && Time.unscaledTime >= _nextSign)
                 {
-                    _next = Time.unscaledTime + 2f;
+                    _nextSign = Time.unscaledTime + 2f;
                     BuildForSale();
                 }
                 // The pitch: the agent's listings never get it, so hand it over.
@@ -948,7 +947,7 @@ namespace FortifyNightlife
                 if (!f.Up) continue;
                 up++;
                 f.TuneGun(0.55f);
-                if (!f.Fighting && UnityEngine.Time.frameCount % 40 == 0) f.Attack(World.NearestPlayer(f.Position));
+                if (!f.Fighting && Time.frameCount % 40 == 0) f.Attack(World.NearestPlayer(f.Position));
             }
             Banner = $"THE BENZIES ARE HITTING AFTERGLOW   {up} left";
             // All down means the raid was defended: popularity +5 up to 100, and it is marked

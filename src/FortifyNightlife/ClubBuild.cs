@@ -80,7 +80,7 @@ namespace FortifyNightlife
             // lies below the floor. Only yaw is applied to the root, so subtracting the root's y
             // is enough.
             float LocalGround(float x, float z) => ground(t.TransformPoint(new Vector3(x, 0f, z))) - t.position.y;
-            void Wall(Vector3 co, Vector3 ey) => FortifyApi.Part(t, PrimitiveType.Cube, co, ey, outside, collide: true);
+            void Wall(Vector3 centre, Vector3 size) => FortifyApi.Part(t, PrimitiveType.Cube, centre, size, outside, collide: true);
             var inside = FortifyApi.Mat("club_inside", new Color(0.035f, 0.03f, 0.045f), 0.05f, 0.25f);
             var floor = FortifyApi.Mat("club_floor", new Color(0.03f, 0.03f, 0.035f), 0.2f, 0.85f);
             var trim = FortifyApi.Mat("club_trim", new Color(0.12f, 0.1f, 0.14f), 0.6f, 0.6f);
