@@ -118,13 +118,13 @@ internal static class Menus
         // With w = (520 - 60) / 3, about 153.3, the offsets 20, 30 + w and 40 + 2w leave 10-unit
         // gaps between the three buttons.
         float y = r.y + 130, w = (r.width - 60) / 3;
-        if (FortifyApi.UiButton(new Rect(r.x + 20,             y, w, 46), "Put in $1,000", true, false, 17)) Club.Launder(1000);
-        if (FortifyApi.UiButton(new Rect(r.x + 30 + w,         y, w, 46), "Put in $5,000", true, false, 17)) Club.Launder(5000);
+        if (FortifyApi.UiButton(new Rect(r.x + 20,             y, w, 46), "Put in $1,000", size: 17)) Club.Launder(1000);
+        if (FortifyApi.UiButton(new Rect(r.x + 30 + w,         y, w, 46), "Put in $5,000", size: 17)) Club.Launder(5000);
         // Put in all passes float.MaxValue as the amount rather than a computed sum.
-        if (FortifyApi.UiButton(new Rect(r.x + 40 + w * 2,     y, w, 46), "Put in all", true, false, 17))    Club.Launder(float.MaxValue);
+        if (FortifyApi.UiButton(new Rect(r.x + 40 + w * 2,     y, w, 46), "Put in all", size: 17))    Club.Launder(float.MaxValue);
 
         FortifyApi.UiText(new Rect(r.x, y + 60, r.width, 40), $"Laundered so far: ${s.Laundered:N0}", 15, new Color(0.8f, 0.8f, 0.8f), TextAnchor.MiddleCenter, true);
 
-        if (FortifyApi.UiButton(new Rect(r.x + r.width * 0.5f - 80, r.yMax - 56, 160, 40), "Close", true, false, 17)) CloseAll();
+        if (FortifyApi.UiButton(new Rect(r.x + r.width * 0.5f - 80, r.yMax - 56, 160, 40), "Close", size: 17)) CloseAll();
     }
 }
